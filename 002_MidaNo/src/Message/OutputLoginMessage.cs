@@ -1,0 +1,15 @@
+using SysaniaCommon;
+using SysaniaCommon.Text;
+using NormeTec;
+using MidaNo.Event;
+
+namespace MidaNo.Message
+{
+    public class OutputLoginMessage : OutPutResponseNoDataTableMessage
+    {
+        public OutputLoginMessage()
+        {
+            requestType = EnumToString.GetName(InputMessageType.Login);
+        }
+    }
+}

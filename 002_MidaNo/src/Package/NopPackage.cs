@@ -1,0 +1,10 @@
+namespace MidaNo.Package
+{
+    public class NopPackage:PackageBase
+    {
+        public NopPackage(byte[] buffer)
+            : base(buffer)
+        {
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using ZenteRia.Cabin;
+using SysaniaCommon;
+using ZenteRia.Config;
+using ZenteRia.Device;
+using MidaNo.Answer;
+using ZenteRia.Event;
+
+namespace MidaNo.Request
+{
+    /// <summary>
+    /// Base for fourth-generation requests; fourGAccessDev is null when the controller is not a
+    /// FourGAccessDevice.
+    /// </summary>
+    public class FourGAccessDeviceRequestBase : AccessDeviceRequestBase//四代设备请求
+    {
+        public FourGAccessDeviceRequestBase(DeviceBase device)
+            : base(device)
+        {
+        }
+
+        public FourGAccessDevice fourGAccessDev
+        {
+            get
+            {
+                return controller as FourGAccessDevice;
+            }
+        }
+    }
+}

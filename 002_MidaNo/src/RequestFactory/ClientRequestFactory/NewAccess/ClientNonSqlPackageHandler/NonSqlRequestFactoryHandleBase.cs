@@ -1,0 +1,28 @@
+using ZenteRia.NewAccess.Constant;
+using ZenteRia.NewAccess.RequestFactory;
+
+namespace MidaNo.RequestFactory.ClientRequestFactory.NewAccess.ClientNonSqlPackageHandler
+{
+    /// <summary>
+    /// Maps a non-SQL client package type to the factory that handles it.
+    /// </summary>
+    public abstract class NonSqlRequestFactoryHandleBase
+    {
+        public NonSqlRequestFactoryHandleBase(PackageType  type)
+        {
+            this.type = type;
+        }
+
+        public PackageType type { get; private set; }
+
+        /// <summary>
+        /// The base returns null, meaning no factory, so subclasses must override to handle
+        /// anything.
+        /// </summary>
+        public virtual ZenteRia.Model.RequestFactory.RequestFactoryBase getRequestFactory(ZenteRia.Model.Message.InputNonSqlMessage message)
+        {
+            return null;
+        }
+
+    }
+}

@@ -1,0 +1,26 @@
+using ZenteRia.NewAccess.Constant;
+using ZenteRia.NewAccess.RequestFactory;
+
+namespace MidaNo.RequestFactory.ClientRequestFactory.NewAccess.ClientNonSqlPackageHandler
+{
+    public class TheRemoteEmergencyOpenFactoryHandle: NonSqlRequestFactoryHandleBase
+    {
+        public TheRemoteEmergencyOpenFactoryHandle(PackageType type) : base(type)
+        {
+        }
+
+        /// <summary>
+        /// A positive devMode selects the linked-mode factory. A missing or non-positive devMode
+        /// selects the plain emergency open.
+        /// </summary>
+        public override ZenteRia.Model.RequestFactory.RequestFactoryBase getRequestFactory(ZenteRia.Model.Message.InputNonSqlMessage message)
+        {
+            if (message.Parms.ContainsKey("devMode") && int.Parse(message.Parms["devMode"].ToString())>0)
+            {
+                return new TheRemoteLianDongEmergencyOpenFactory(message);
+            }
+
+            return new TheRemoteEmergencyOpenFactory(message);
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using ZenteRia.NewAccess.Constant;
+using ZenteRia.NewAccess.RequestFactory;
+
+namespace MidaNo.RequestFactory.ClientRequestFactory.NewAccess.ClientNonSqlPackageHandler
+{
+    public class TheRemoteEmergencyResetFactoryHandle: NonSqlRequestFactoryHandleBase
+    {
+        public TheRemoteEmergencyResetFactoryHandle(PackageType type) : base(type)
+        {
+        }
+        /// <summary>
+        /// Emergency reset exists only in linked mode. Otherwise this returns null.
+        /// </summary>
+        public override ZenteRia.Model.RequestFactory.RequestFactoryBase getRequestFactory(ZenteRia.Model.Message.InputNonSqlMessage message)
+        {
+            if (message.Parms.ContainsKey("devMode") && int.Parse(message.Parms["devMode"].ToString()) > 0)
+            {
+                return new TheRemoteLianDongEmergencyResetFactory(message);
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,59 @@
+namespace ZenteRia.NewAccess.PackageHandler
+{
+    using System.Collections.Generic;
+
+    using SysaniaCommon;
+
+    using ZenteRia.NewAccess.Constant;
+    using ZenteRia.NewAccess.Dto;
+    using ZenteRia.NewAccess.Package;
+    using ZenteRia.NewAccess.Service;
+
+    /// <summary>
+    /// The ack l r reset handler.
+    /// </summary>
+    public class AcklRResetHandler : HandlerBase
+    {
+        #region Properties
+
+        /// <summary>
+        /// Gets the package length.
+        /// </summary>
+        protected override int packageLength => 1;
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// The do handle data.
+        /// </summary>
+        /// <param name="package">
+        /// The package.
+        /// </param>
+        /// <param name="dataList">
+        /// The data list.
+        /// </param>
+        protected override void doHandleData(ReceivePackageData package, List<ReceiveDataItem> dataList)
+        {
+            // The reset ack uses the same one-byte rule: 0x01 is stored as 1, and any other value
+            // as 0.
+            var result  = itemsToBytesList(dataList) ;
+            // Any count other than one writes nothing.
+            if (result.Count == 1)
+            {
+                if (result[0][0] == 0x01)
+                {
+                    AccessTunnelCmdService.Instance.updateTunnelCmdAck(package.client.currentDev.di, package.tunnelId, (byte)package.packageType, 1);
+                }
+                else
+                {
+                    AccessTunnelCmdService.Instance.updateTunnelCmdAck(package.client.currentDev.di, package.tunnelId, (byte)package.packageType, 0);
+
+                }
+            }
+        }
+
+        #endregion
+    }
+}
