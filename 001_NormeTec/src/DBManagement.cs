@@ -354,7 +354,7 @@ namespace NormeTec
         {
             // The database is built in the temp file and copied over the live file only after
             // every script and seed row has succeeded.
-            FbConnection.CreateDatabase(DoNormeTec.TempConnectionString, true); 
+            FbConnection.CreateDatabase(DoNormeTec.TempConnectionString, overwrite: true);
             // loadList is a Dictionary, so adding the same step label twice throws. loadList is
             // reset in loadNormeTecBefore, which must run before this method is called.
             loadList.Add("正在创建定义...", Resource.CreateDefinition);
