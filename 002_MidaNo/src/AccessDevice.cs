@@ -590,8 +590,8 @@ namespace MidaNo
         }
 
         /// <summary>
-        /// Adds the card to every group's collected list, not only to groups that contain it. The
-        /// active tunnel is overwritten with the caller's value.
+        /// Adds the card to the collected list of each group that contains it. The active tunnel is
+        /// overwritten with the caller's value.
         /// </summary>
         public bool addToGroups(long id, int tunnel)
         {
@@ -599,7 +599,7 @@ namespace MidaNo
             groups.tunnel = tunnel;
             foreach (var group in groups.cards)
             {
-                if (!group.Value.Contains(id))
+                if (groups.srcCards[group.Key].Contains(id) && !group.Value.Contains(id))
                 {
                     group.Value.Add(id);
                 }
@@ -608,9 +608,9 @@ namespace MidaNo
         }
 
         /// <summary>
-        /// Finishes when any group's collected count equals its source count. Because addToGroups
-        /// appends the card to every group, this compares counts only, not identities. The
-        /// GroupVerifyInfo built here is not returned or stored.
+        /// Finishes when any group's collected count equals its source count; only member cards are
+        /// collected, so this means every member has swiped. The GroupVerifyInfo built here is not
+        /// returned or stored.
         /// </summary>
         public bool isFinished()
         {

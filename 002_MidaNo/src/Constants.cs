@@ -12,6 +12,7 @@ namespace MidaNo
     {
         CabinDevice = 0,
         AccessDevice = 1,
+        NewAccess = 2,
         XinChenCabinController = 16,
         HYCabinController = 17,
         YKCabinController = 18,
@@ -53,6 +54,7 @@ namespace MidaNo
     /// </summary>
     public enum TunnelType
     {
+        None = 0,
         [System.ComponentModel.DescriptionAttribute("ID卡通道")]
         IDTunnel = 1,
         [System.ComponentModel.DescriptionAttribute("指纹机通道")]
@@ -250,6 +252,31 @@ namespace MidaNo
         FourGAccessNCards = 0xD4,
         FourGAccessJLMTimeGroup = 0xD6,
         FourGAccessValid = 0x15,
+
+        // The device dispatchers (FenroRia *DeviceOperation) name the same packets by these names.
+        DF_CARD = DEVICE_REGISTER,
+        CABINET_USER = DEVICE_REGISTER,
+        HUAFAN_4G_REGISTER = 0xD8,
+        DF_CARD_CLOCK = DEVICE_LINK,
+        DF_EVENTLOG = DEVICE_EVENTS,
+        CABINET_EVENT = DEVICE_EVENTS,
+        DF_FINGERPRINTLINK = FINGER_LINK,
+        DF_TIMEPRIVILEGE = DEVICE_CARDS,
+        DF_TIMEPRIVILEGEGROUP = DEVICE_WORKTIME,
+        DF_TIMEPRIVILEGEGROUPLINK = DEVICE_MULTI,
+        DF_CARD_INTERLOCK = DEVICE_READER,
+        DF_FINGERPRINT_INTERLOCK = DEVICE_FINGER,
+        DF_UNKNOW_CARD = DEVICE_PASSWORD,
+        DF_UNKNOW_FINGERPRINT = FINGER_PASSWORD,
+        DF_SEND_FINGERPRINT = FINGER_DOWNLOAD,
+        DF_GET_FINGERPRINT = FINGER_UPLOAD,
+        CABINET_UPGRADE_REQUEST = CabinDEVICE_Firmware,
+        CABINET_CONTROL_REQUEST = CabinDEVICE_LED,
+        QINGSHI_TUNNEL = FourGAccessSettingTunnel,
+        QINGSHI_SETTING_PASSWORD = FourGAccessSettingPassword,
+        QINGSHI_SETTING_SPECIALID = FourGAccessNCards,
+        CABINET_CONTROL_ECHOPORT = FourGAccessJLMTimeGroup,
+        CABINET_CARD_INVALID_REASON = FourGAccessValid,
     }
 
 
@@ -388,7 +415,7 @@ namespace MidaNo
 
 }
 
-namespace MidaNo.Event
+namespace ZenteRia.Model.Event
 {
 
     /// <summary>

@@ -3,10 +3,11 @@ using System.Collections.Generic;
 using System.Data;
 using System.Threading;
 using SysaniaCommon;
-using MidaNo.Event;
+using ZenteRia.Model.Event;
 using MidaNo.Message;
 using MidaNo.Request;
 using NormeTec;
+using ZenteRia.Model.Message;
 
 namespace MidaNo
 {
@@ -329,14 +330,13 @@ namespace MidaNo
         public virtual ControllerRequestBase getRequest()
         {
             ControllerRequestBase request = null;
-            // Only the peek happens under the lock. The removal below runs after the lock is
-            // released.
             rwlocker.AcquireWriterLock(waitTimeOut);
             try
             {
                 if (requestQueue.Count > 0)
                 {
                     request = requestQueue[0];
+                    requestQueue.Remove(request);
                 }
             }
             finally
@@ -345,7 +345,6 @@ namespace MidaNo
             }
             if (request != null)
             {
-                requestQueue.Remove(request);
                 Logger.Debug(string.Format("{0}:获取请求------{1}", deviceName, request));
                 // A request that needs no answer clears currentRequest, so getCurrentRequest then
                 // yields null.

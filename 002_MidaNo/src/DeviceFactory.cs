@@ -39,6 +39,10 @@ namespace MidaNo
                 {
                     result = new CabinDevice();
                 }
+                if (dType == DeviceType.NewAccess)
+                {
+                    result = new ZenteRia.NewAccess.NewAccessDevice();
+                }
                 if (dType == DeviceType.XinChenCabinController)
                 {
                     result = new XinChenCabinDevice();

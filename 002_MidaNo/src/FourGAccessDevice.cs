@@ -106,6 +106,7 @@ namespace MidaNo
                 {
                     fingerRequest = FingerRequestList[0];
                     fingerRequest.NeedAnswerRequest = true;
+                    FingerRequestList.Remove(fingerRequest);
                 }
             }
             finally
@@ -115,8 +116,6 @@ namespace MidaNo
             if (fingerRequest != null)
             {
                 Logger.Debug(string.Format("{0}:获取四代指纹请求------{1}", deviceName, fingerRequest));
-                // Removed outside the writer lock, after it has already been released.
-                FingerRequestList.Remove(fingerRequest);
                 if (fingerRequest.NeedAnswerRequest)
                 {
                     currentFingerRequest = fingerRequest;

@@ -2,6 +2,7 @@ using MidaNo.Message;
 using MidaNo.Request;
 using NormeTec;
 using System;
+using ZenteRia.Model.Message;
 
 namespace MidaNo
 {

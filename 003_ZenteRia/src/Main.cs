@@ -64,7 +64,7 @@ namespace ZenteRia
             // The three config singletons read the same config.ini. They must load before
             // DebugModel is read and before startLoad.
             AppConfig.Instance.init(Path.Combine(ApplicationFilePath.configPath, "config.ini"));
-            ZenteRia.Model.Config.Instance.init(Path.Combine(ApplicationFilePath.configPath, "config.ini"));
+            MidaNo.Config.Instance.init(Path.Combine(ApplicationFilePath.configPath, "config.ini"));
             NewAccessConfig.Instance.init(Path.Combine(ApplicationFilePath.configPath, "config.ini"));
 
             Logger.DebugMode = AppConfig.Instance.DebugModel;
@@ -109,7 +109,9 @@ namespace ZenteRia
             HYManagement.Instance.init();
 
             NormeTec.DataBaseRequestHandleCenter.Instance.helper.restartAction = this.fatalError;
-            deviceManagement.restartAction = this.fatalError;
+            // deviceManagement is null when the database failed to open.
+            if (deviceManagement != null)
+                deviceManagement.restartAction = this.fatalError;
         }
 
         private void Application_ApplicationExit(object sender, EventArgs e)

@@ -16,6 +16,7 @@ using MidaNo;
 using ZenteRia.Config;
 using ZenteRia.NewAccess;
 using ZenteRia.NewAccess.Constant;
+using PackageType = ZenteRia.NewAccess.Constant.PackageType;
 using ZenteRia.Model.Event;
 
 
@@ -222,13 +223,13 @@ namespace ZenteRia.DahuaAcess
             else
             {
                 doorAndStatus = new Dictionary<string, DaHuaStatus>();
-                doorAndStatus.Add("1", new DaHuaStatus(2, evt.device.ip, evt.device.deviceIDString + "_1", 0, 0, 0));    // 默认关闭
-                doorAndStatus.Add("2", new DaHuaStatus(2, evt.device.ip, evt.device.deviceIDString + "_2", 0, 0, 0));    // 默认关闭
-                doorAndStatus.Add("3", new DaHuaStatus(2, evt.device.ip, evt.device.deviceIDString + "_3", 0, 0, 0));    // 默认关闭
-                doorAndStatus.Add("4", new DaHuaStatus(2, evt.device.ip, evt.device.deviceIDString + "_4", 0, 0, 0));    // 默认关闭
-                doorAndStatus.Add("5", new DaHuaStatus(2, evt.device.ip, evt.device.deviceIDString + "_5", 0, 0, 0));    // 默认关闭
-                doorAndStatus.Add("6", new DaHuaStatus(2, evt.device.ip, evt.device.deviceIDString + "_6", 0, 0, 0));    // 默认关闭
-                doorAndStatus.Add("11", new DaHuaStatus(2, evt.device.ip, evt.device.deviceIDString + "_11", 0, 0, 0));  // 默认关闭
+                doorAndStatus.Add("1", new DaHuaStatus(1, evt.device.ip, evt.device.deviceIDString + "_1", 0, 0, 0));    // 默认关闭
+                doorAndStatus.Add("2", new DaHuaStatus(1, evt.device.ip, evt.device.deviceIDString + "_2", 0, 0, 0));    // 默认关闭
+                doorAndStatus.Add("3", new DaHuaStatus(1, evt.device.ip, evt.device.deviceIDString + "_3", 0, 0, 0));    // 默认关闭
+                doorAndStatus.Add("4", new DaHuaStatus(1, evt.device.ip, evt.device.deviceIDString + "_4", 0, 0, 0));    // 默认关闭
+                doorAndStatus.Add("5", new DaHuaStatus(1, evt.device.ip, evt.device.deviceIDString + "_5", 0, 0, 0));    // 默认关闭
+                doorAndStatus.Add("6", new DaHuaStatus(1, evt.device.ip, evt.device.deviceIDString + "_6", 0, 0, 0));    // 默认关闭
+                doorAndStatus.Add("11", new DaHuaStatus(1, evt.device.ip, evt.device.deviceIDString + "_11", 0, 0, 0));  // 默认关闭
                 status.Add(devId, doorAndStatus);
                 return;
             }

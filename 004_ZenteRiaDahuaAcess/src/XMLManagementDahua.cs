@@ -563,7 +563,7 @@ namespace ZenteRia.DahuaAcess
                 remoteXml.AppendChild(node);
 
                 XmlElement msgElement = remoteXml.CreateElement("MESSAGE");
-                msgElement.SetAttribute("NAME", "OPENDOOR");
+                msgElement.SetAttribute("NAME", "DOORCMD");
                 msgElement.SetAttribute("TYPE", "RSP");
                 msgElement.SetAttribute("SEQNO", REQ);
                 remoteXml.AppendChild(msgElement);

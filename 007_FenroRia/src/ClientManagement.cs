@@ -18,6 +18,7 @@ using ZenteRia.Model.Event;
 using ZenteRia.Model.Message;
 using ZenteRia.Model.RequestFactory;
 using ZenteRia.NewAccess;
+using Constant = ZenteRia.NewAccess.Constant;
 using ZenteRia.NewAccess.Model;
 using ZenteRia.NewAccess.Model.common;
 using ZenteRia.NewAccess.Package;
@@ -238,7 +239,7 @@ namespace FenroRia
         {
             int businessType = objParams.businessType;
             //超级卫士-设备版本号
-            if (businessType == (int)ProgressBarBusinessType.SuperPolice_DevVersion)
+            if (businessType == (int)EnumDeviceOperationBusinessType.GETPERSISTSN)
             {
                 sendDevVersionToClient(obj, objParams);
             }
@@ -252,7 +253,7 @@ namespace FenroRia
         {
             MsgModelBase emp = new MsgModelBase();
             emp.businessType = objParams.businessType;
-            OutputSysaniaServerGenericityMsg<MsgModelBase> responseMessage = this.createOutputSysaniaServerGenericityMsg<MsgModelBase>(PopupEventModelType.NewMessage, objParams.msg, emp);
+            OutputSysaniaServerGenericityMsg<MsgModelBase> responseMessage = this.createOutputSysaniaServerGenericityMsg<MsgModelBase>(PopupEventModelType.ordinary, objParams.msg, emp);
             this.postMessage(responseMessage);
         }
         //----------------------------------------------
@@ -266,7 +267,7 @@ namespace FenroRia
         /// <returns></returns>
         public OutputSysaniaServerGenericityMsg<T> createOutputSysaniaServerGenericityMsg<T>(PopupEventModelType popEventType, string msg, T t) where T : new()
         {
-            OutputSysaniaServerGenericityMsg<T> resultMsg = new OutputSysaniaServerGenericityMsg<T>(EnumToString.GetName<SysaniaMessageType>(SysaniaMessageType.SysaNiaMsg))
+            OutputSysaniaServerGenericityMsg<T> resultMsg = new OutputSysaniaServerGenericityMsg<T>(EnumToString.GetName<SysaniaMessageType>(SysaniaMessageType.SysaniaServerMsg))
             {
                 PopupEventModelType = (int)popEventType,
                 t = t
@@ -304,14 +305,14 @@ namespace FenroRia
         {
             switch (objParams.businessType)
             {
-                case (int)ProgressBarBusinessType.DownLoadPri:
+                case (int)PopupEventModelType.progressbar_popup:
                     popupProgressBar(obj, objParams);
                     break;
-                case (int)ProgressBarBusinessType.FactoryReset:
-                    progessBarOffSetValueWithText(SysaniaMessageType.弹窗事件, PopupEventModelType.FactoryReset, objParams.msg, objParams.CurrentValue);
+                case (int)PopupEventModelType.progressbar_offset_value:
+                    progessBarOffSetValueWithText(SysaniaMessageType.PopupEvent, PopupEventModelType.progressbar_offset_value, objParams.msg, objParams.CurrentValue);
                     break;
-                case (int)ProgressBarBusinessType.ManualOpen:
-                    progessBarOffSetValueWithText(SysaniaMessageType.弹窗事件, PopupEventModelType.ManualOpen, objParams.msg, objParams.CurrentValue);
+                case (int)PopupEventModelType.progressbar_finished:
+                    progessBarOffSetValueWithText(SysaniaMessageType.PopupEvent, PopupEventModelType.progressbar_finished, objParams.msg, objParams.CurrentValue);
                     break;
                 default:
                     break;
@@ -326,15 +327,15 @@ namespace FenroRia
         /// <param name="progressCurrentValue"></param>
         private void progessBarOffSetValueWithText(SysaniaMessageType sysaniaMessageType, PopupEventModelType eventModelType, string progressText, int progressCurrentValue = 1)
         {
-            if (sysaniaMessageType == SysaniaMessageType.弹窗事件)
+            if (sysaniaMessageType == SysaniaMessageType.PopupEvent)
             {
-                if (eventModelType == PopupEventModelType.FactoryReset)
+                if (eventModelType == PopupEventModelType.progressbar_offset_value)
                 {
-                    fillServerGenericityMsgAndSend(SysaniaMessageType.弹窗事件, PopupEventModelType.FactoryReset, progressText, progressCurrentValue);
+                    fillServerGenericityMsgAndSend(SysaniaMessageType.PopupEvent, PopupEventModelType.progressbar_offset_value, progressText, progressCurrentValue);
                 }
-                else if (eventModelType == PopupEventModelType.ManualOpen)
+                else if (eventModelType == PopupEventModelType.progressbar_finished)
                 {
-                    fillServerGenericityMsgAndSend(SysaniaMessageType.弹窗事件, PopupEventModelType.FactoryReset, progressText, progressCurrentValue);
+                    fillServerGenericityMsgAndSend(SysaniaMessageType.PopupEvent, PopupEventModelType.progressbar_finished, progressText, progressCurrentValue);
                 }
             }
         }
@@ -365,8 +366,8 @@ namespace FenroRia
         /// <param name="objParams"></param>
         private void popupProgressBar(ReceivePackageData obj, ClientMsgModel objParams)
         {
-            OutputSysaniaServerGenericityMsg<ProgressBarMsgModel> resultMsg = new OutputSysaniaServerGenericityMsg<ProgressBarMsgModel>(EnumToString.GetName<SysaniaMessageType>(SysaniaMessageType.弹窗事件));
-            resultMsg.PopupEventModelType = (int)PopupEventModelType.DownLoadPri;
+            OutputSysaniaServerGenericityMsg<ProgressBarMsgModel> resultMsg = new OutputSysaniaServerGenericityMsg<ProgressBarMsgModel>(EnumToString.GetName<SysaniaMessageType>(SysaniaMessageType.PopupEvent));
+            resultMsg.PopupEventModelType = (int)PopupEventModelType.progressbar_popup;
             resultMsg.t = new ProgressBarMsgModel();
             resultMsg.t.Maximum = objParams.Maximum;
             resultMsg.t.GroupTitle = "当前设备 - " + obj.client.currentDev.deviceName;
@@ -438,14 +439,14 @@ namespace FenroRia
 
         public OutPutMessageBase sentCenterConfirmMessage(ReceivePackageData package, List<Employee> result)
         {
-            if (!clientRequest.localRequestOk(string.Format("update accesstunnel_request set ri={0},tm={2},ack={4} where di={3} and tunnel={1}", (byte)RequestIndex.waitingForHandle, package.tunnelIndex, CommonHandler.DateTimeTolong(DateTime.Now), package.id, (byte)EventBuilder.validatedSignal), null))
+            if (!clientRequest.localRequestOk(string.Format("update accesstunnel_request set ri={0},tm={2},ack={4} where di={3} and tunnel={1}", (byte)MidaNo.RequestCommand.DelayedCardRequest, package.tunnelIndex, CommonHandler.DateTimeTolong(DateTime.Now), package.id, (byte)AckType.NEW_REQUEST), null))
             {
                 DataTable reqResult = clientRequest.localRequestDataTable(string.Format("select * from accesstunnel_request where di={0}", package.id), null);
                 if (reqResult == null || !reqResult.hasRows())
                 {
                     if (clientRequest.localRequestOk(string.Format("insert into ACCESS_DEV(di) values({0});", package.id), null))
                     {
-                        if (clientRequest.localRequestOk(string.Format("update accesstunnel_request set ri={0},tm={2},ack={4} where di={3} and tunnel={1}", (byte)RequestIndex.waitingForHandle, package.tunnelIndex, CommonHandler.DateTimeTolong(DateTime.Now), package.id, (byte)EventBuilder.validatedSignal), null))
+                        if (clientRequest.localRequestOk(string.Format("update accesstunnel_request set ri={0},tm={2},ack={4} where di={3} and tunnel={1}", (byte)MidaNo.RequestCommand.DelayedCardRequest, package.tunnelIndex, CommonHandler.DateTimeTolong(DateTime.Now), package.id, (byte)AckType.NEW_REQUEST), null))
                         {
                             return createCenterConfirmMessage(package, result);
                         }
@@ -544,7 +545,7 @@ namespace FenroRia
 
                 string uniqueID = ((long)new TimeSpan(DateTime.Now.Ticks).TotalMilliseconds).ToString();
                 msg.msgUniqueID = uniqueID;
-                msg.PopupEventModelType = (int)PopupEventModelType.online;
+                msg.PopupEventModelType = (int)PopupEventModelType.DeviceStatusSyn;
                 msg.additionalMsg = "当前设备 - " + tempObj.client.currentDev.deviceName;
                 msg.fillData(true);
                 postMessage(msg);
@@ -654,11 +655,11 @@ namespace FenroRia
                     {
                         case InputMessageType.Login:
                             return new InputLoginMessage(Message);
-                        case InputMessageType.SqlNoInquery:
+                        case InputMessageType.Sql:
                             return new InputSqlNoInqueryMessage(Message);
                         case InputMessageType.SqlInquery:
                             return new InputSqlInqueryMessage(Message);
-                        case InputMessageType.NonSql:
+                        case InputMessageType.NonSqlControlCmd:
                             return new InputNonSqlMessage(Message);
                     }
                 }

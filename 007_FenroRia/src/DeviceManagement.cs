@@ -18,7 +18,7 @@ using MidaNo.RequestFactory.ClientRequestFactory.NewAccess.ClientNonSqlPackageHa
 using MidaNo.RequestFactory.PackageRequestFactory;
 using ZenteRia.Model;
 using ZenteRia.NewAccess;
-using ZenteRia.NewAccess.Constant;
+using PackageType = ZenteRia.NewAccess.Constant.PackageType;
 using ZenteRia.Model.Event;
 using ZenteRia.Model.Message;
 using ZenteRia.Model.RequestFactory;
@@ -34,7 +34,6 @@ using ZenteRia.Events;
 using ZenteRia.NewAccess.Model;
 
 using MidaNo;
-using MidaNo.RequestFactory.ClientRequestFactory.SqlRequestHandler;
 
 namespace FenroRia
 {
@@ -394,7 +393,7 @@ namespace FenroRia
 
         public OutputSysaniaServerGenericityMsg<T> createOutputSysaniaServerGenericityMsg<T>(PopupEventModelType popEventType, string msg, T t) where T : new()
         {
-            var tmp = new OutputSysaniaServerGenericityMsg<T>(EnumToString.GetName(SysaniaMessageType.popupEvent));
+            var tmp = new OutputSysaniaServerGenericityMsg<T>(EnumToString.GetName(SysaniaMessageType.PopupEvent));
             tmp.PopupEventModelType = (int)popEventType;
             tmp.t = t;
             tmp.fillData(msg);
@@ -508,14 +507,14 @@ namespace FenroRia
                     PriSendCurrentProgressMsgModel tmpObj = new PriSendCurrentProgressMsgModel();
                     tmpObj.CurrentValue = 1;
                     tmpObj.CurrentMsg = msg;
-                    createSysaniaServerGenericityMsgAndSend(tmpObj, tmpDevice, tunnelId, PopupEventModelType.reportOne, msg);
+                    createSysaniaServerGenericityMsgAndSend(tmpObj, tmpDevice, tunnelId, PopupEventModelType.ordinary, msg);
                 }
                 else if (popupEventModelType == 4)
                 {
                     PriSendCurrentProgressMsgModel tmpObj = new PriSendCurrentProgressMsgModel();
                     tmpObj.CurrentValue = 1;
                     tmpObj.CurrentMsg = msg;
-                    createSysaniaServerGenericityMsgAndSend(tmpObj, tmpDevice, tunnelId, PopupEventModelType.clientVerificationNotOk, msg);
+                    createSysaniaServerGenericityMsgAndSend(tmpObj, tmpDevice, tunnelId, PopupEventModelType.PriSendCurrentProgress, msg);
                 }
                 else if(popupEventModelType ==500)
                 {
@@ -536,7 +535,7 @@ namespace FenroRia
             {
                 if (popupEventModelType == 4)
                 {
-                    createProgressbarMsgWithProgressBarMsgModel(tmpDevice, tunnelId, PopupEventModelType.clientVerificationNotOk, msg);
+                    createProgressbarMsgWithProgressBarMsgModel(tmpDevice, tunnelId, PopupEventModelType.PriSendCurrentProgress, msg);
                 }
                 else if (popupEventModelType == 500)
                 {
@@ -1246,7 +1245,7 @@ namespace FenroRia
         private PackageBase CreatePackage(byte[] buff, int length)
         {
             // A zero result from PreparePackage rejects the buffer. Access devices whose identity
-            // exceeds DeviceBase.NewVersionFlag are parsed as FourG. Other device types give null,
+            // exceeds DeviceFactory.NewVersionFlag are parsed as FourG. Other device types give null,
             // and the caller then drops the packet.
             if (ImportDll.PreparePackage(buff, length) == 0)
             {
@@ -1254,13 +1253,13 @@ namespace FenroRia
             }
             switch (ImportDll.GetDeviceType(buff))
             {
-                case (byte)DeviceType.Cabin:
+                case (byte)DeviceType.CabinDevice:
                     {
                         return new CabinDeviceOperation().getPackage(buff);
                     }
-                case (byte)DeviceType.Access:
+                case (byte)DeviceType.AccessDevice:
                     {
-                        if (ImportDll.GetDeviceIdent(buff) > DeviceBase.NewVersionFlag)
+                        if (ImportDll.GetDeviceIdent(buff) > DeviceFactory.NewVersionFlag)
                         {
                             return new FourGAccessDeviceOperation().getPackage(buff);
                         }
@@ -1799,12 +1798,10 @@ namespace FenroRia
                         {
                             var lis = ReportInfoFactory.Instance.generateOnOffLineEvent(dev, false);
 
-                            // Only lis[0] is stored directly and written to the database. The
-                            // whole list is then queued to addEvent.
+                            // Only lis[0] is written to the database; the whole list is queued to
+                            // addEvent once.
                             if (lis.Count > 0)
                             {
-                                addEvent(lis[0]);
-
                                 //修改数据库设备状态
                                 List<string> tmp = new List<string>();
                                 tmp.Add(lis[0].localEventToCmdString(-1));

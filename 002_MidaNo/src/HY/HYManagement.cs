@@ -1,6 +1,6 @@
 using SysaniaCommon;
 using SysaniaCommon.Events;
-using MidaNo.Event;
+using ZenteRia.Model.Event;
 using ZenteRia.Events;
 using NormeTec;
 using System;
@@ -93,7 +93,7 @@ namespace MidaNo.HY
         {
             if (devDic.ContainsKey(uid.ToLower()))
             {
-                var v = MidaNo.Event.ReportInfoFactory.Instance.generateEvent(devDic[uid], eventId);
+                var v = ReportInfoFactory.Instance.generateEvent(devDic[uid], eventId);
                 if (v != null)
                 {
                     reportEvent(v);
@@ -305,9 +305,8 @@ namespace MidaNo.HY
                 AC_DEV_INFO info = new AC_DEV_INFO();
                 info.IPAddr = devDic[duid].ip;
                 info.DUID = duid;
-                // size passed as 1032 while the buffer holds 1024 bytes.
-                int size = 1024 + 8;
                 byte[] data = new byte[1024];
+                int size = data.Length;
                 if (HYSDK.HYCM_GetParam(ref info, (int)HY_TYPE.HY_GET_DEV_STAT, data, ref size) == 0)
                 {
                     // Only the struct size is copied out of the buffer, so the struct must not be

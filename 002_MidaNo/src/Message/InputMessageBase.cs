@@ -3,7 +3,7 @@ using SysaniaCommon;
 using SysaniaCommon.Text;
 using NormeTec;
 using System.Collections.Generic;
-using MidaNo.Event;
+using ZenteRia.Model.Message;
 
 namespace MidaNo.Message
 {

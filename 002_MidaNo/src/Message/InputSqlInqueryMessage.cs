@@ -2,6 +2,7 @@ using SysaniaCommon;
 using SysaniaCommon.Text;
 using NormeTec;
 using System.Data;
+using ZenteRia.Model.Message;
 
 namespace MidaNo.Message
 {

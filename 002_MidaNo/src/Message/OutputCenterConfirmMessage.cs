@@ -2,9 +2,9 @@ using SysaniaCommon;
 using SysaniaCommon.Text;
 using NormeTec;
 using System.Data;
-using MidaNo.Event;
 using MidaNo.XinChen;
 using System.Text;
+using ZenteRia.Model.Message;
 
 namespace MidaNo.Message
 {

@@ -1,13 +1,12 @@
 using System.Collections.Generic;
 using System.Text;
-using MidaNo.Device;
-using MidaNo.Event;
+using ZenteRia.Model.Event;
 using System.Windows.Forms;
 using SysaniaCommon;
 using System;
-using Newtonsoft.Json;
 using System.Data;
 using System.Linq;
+using ZenteRia.Model.Message;
 
 
 namespace MidaNo.Message

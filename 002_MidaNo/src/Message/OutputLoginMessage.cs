@@ -1,7 +1,7 @@
 using SysaniaCommon;
 using SysaniaCommon.Text;
 using NormeTec;
-using MidaNo.Event;
+using ZenteRia.Model.Message;
 
 namespace MidaNo.Message
 {

@@ -1,9 +1,9 @@
 using SysaniaCommon;
 using SysaniaCommon.Text;
 using NormeTec;
-using MidaNo.Event;
 using MidaNo.XinChen;
 using System.Text;
+using ZenteRia.Model.Message;
 
 namespace MidaNo.Message
 {

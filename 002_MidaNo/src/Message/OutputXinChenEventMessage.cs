@@ -3,7 +3,7 @@ using SysaniaCommon.Text;
 using NormeTec;
 using System.Data;
 using System.Collections.Generic;
-using MidaNo.Event;
+using ZenteRia.Model.Event;
 using MidaNo.XinChen;
 using System.Text;
 

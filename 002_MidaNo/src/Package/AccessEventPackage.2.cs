@@ -8,7 +8,7 @@ using System.Data;
 
 using MidaNo.Request;
 using MidaNo.RequestFactory.PackageRequestFactory;
-using MidaNo.Event;
+using ZenteRia.Model.Event;
 
 namespace MidaNo.Package
 {
@@ -191,8 +191,7 @@ namespace MidaNo.Package
                 case FingerControlType.DeleteFingerData:
                     return GenerateEventType.DeleteFingerDataFaild;
                 case FingerControlType.ClearFingerData:
-                    // A failed clear maps to the OK event, the same as a successful clear.
-                    return GenerateEventType.ClearFingerDataOK;
+                    return GenerateEventType.ClearFingerDataFaild;
                 default:
                     return GenerateEventType.None;
             }
@@ -442,7 +441,7 @@ namespace MidaNo.Package
                                 {
                                     StringBuilder id1 = new StringBuilder("src===");
 
-                                    id1.Append(id1 + ",");
+                                    id1.Append(i + ",");
                                     Logger.Debug(id1);
                                 }
                             }
@@ -464,7 +463,7 @@ namespace MidaNo.Package
                             {
                                 StringBuilder id1 = new StringBuilder("src===");
 
-                                id1.Append(id1 + ",");
+                                id1.Append(i + ",");
                                 Logger.Debug(id1);
                             }
                         }

@@ -1,4 +1,3 @@
-using MidaNo.Event;
 using MidaNo.Request;
 using MidaNo.RequestFactory.PackageRequestFactory;
 using System.Collections.Generic;

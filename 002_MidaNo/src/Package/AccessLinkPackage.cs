@@ -1,5 +1,4 @@
 using MidaNo.RequestFactory.PackageRequestFactory;
-using MidaNo.Event;
 using SysaniaCommon;
 
 namespace MidaNo.Package

@@ -1,5 +1,5 @@
 using SysaniaCommon;
-using MidaNo.Event;
+using ZenteRia.Model.Event;
 using MidaNo.Request;
 using MidaNo.RequestFactory.PackageRequestFactory;
 using System;
@@ -98,7 +98,7 @@ namespace MidaNo.Package
             ret = ImportDll.GetCards_V4(buffer, this.packageOldLength, ptrCard);
             for (int i = 0; i < ret; i++)
             {
-                CARD_INFO_V4 temp = (CARD_INFO_V4)Marshal.PtrToStructure((IntPtr)((int)ptrCard + i * cardSize), typeof(CARD_INFO_V4));
+                CARD_INFO_V4 temp = (CARD_INFO_V4)Marshal.PtrToStructure(new IntPtr(ptrCard.ToInt64() + i * cardSize), typeof(CARD_INFO_V4));
                 cards.Add(temp);
             }
             Marshal.FreeHGlobal(ptrCard);

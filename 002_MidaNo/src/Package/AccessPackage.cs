@@ -1,5 +1,5 @@
 using SysaniaCommon;
-using MidaNo.Event;
+using ZenteRia.Model.Event;
 using MidaNo.Request;
 using MidaNo.RequestFactory.PackageRequestFactory;
 using System;
@@ -246,11 +246,22 @@ namespace MidaNo.Package
                     handleRequest();
                 }
                 else {
-                    accessDevice.updateDoors(tunnel, false);
+                    // Read back into the columns of the reported lane type (r, f, ic or jlm).
+                    TunnelType type = (TunnelType)tunnelType;
+                    FourGAccessDevice fourG = currentDevice as FourGAccessDevice;
+                    if (type == TunnelType.IDTunnel || type == TunnelType.FingerTunnel)
+                    {
+                        accessDevice.updateDoors(tunnel, type == TunnelType.FingerTunnel);
+                        tunnel = type == TunnelType.IDTunnel
+                            ? new byte[] { accessDevice.r1, accessDevice.r2, accessDevice.r3, accessDevice.r4, accessDevice.r5 }
+                            : new byte[] { accessDevice.f1, accessDevice.f2, accessDevice.f3, accessDevice.f4, accessDevice.f5 };
+                    }
+                    fourG.updateReader(tunnel, accessDevice.dc, type);
                     localDataBase.localRequestOk(string.Format(
-                        "update access_dev set r1={0},r2={1},r3={2},r4={3},r5={4},dc={6} where di={5}",
-                        accessDevice.r1, accessDevice.r2, accessDevice.r3, accessDevice.r4, accessDevice.r5, currentDevice.di,
-                        accessDevice.dc)
+                        "update access_dev set {0}1={1},{0}2={2},{0}3={3},{0}4={4}{5},dc={6} where di={7}",
+                        fourG.getTunnelDBLetter(type), tunnel[0], tunnel[1], tunnel[2], tunnel[3],
+                        type == TunnelType.JLM ? "" : string.Format(",{0}5={1}", fourG.getTunnelDBLetter(type), tunnel[4]),
+                        accessDevice.dc, currentDevice.di)
                         );
                 }
             }
@@ -344,7 +355,7 @@ namespace MidaNo.Package
             count = ImportDll.GetJLMWorkTime(buffer, this.packageOldLength, ptrTimes);
             for (int index = 0; index < count; index++)
             {
-                JLMTIMEGROUP time = (JLMTIMEGROUP)Marshal.PtrToStructure((IntPtr)(ptrTimes.ToInt32() + index * timeSize), typeof(JLMTIMEGROUP));
+                JLMTIMEGROUP time = (JLMTIMEGROUP)Marshal.PtrToStructure(new IntPtr(ptrTimes.ToInt64() + index * timeSize), typeof(JLMTIMEGROUP));
                 times.Add(time);
             }
             Marshal.FreeHGlobal(ptrTimes);

@@ -1,6 +1,5 @@
 using MidaNo.Request;
-using ZenteRia.Events.BaseEvents;
-using MidaNo.Event;
+using ZenteRia.Model.Event;
 
 namespace MidaNo.Package
 {

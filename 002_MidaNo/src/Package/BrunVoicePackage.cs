@@ -1,7 +1,7 @@
 using System;
 using SysaniaCommon;
 using System.Runtime.InteropServices;
-using MidaNo.Event;
+using ZenteRia.Model.Event;
 
 namespace MidaNo.Package
 {

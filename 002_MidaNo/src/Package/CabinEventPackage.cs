@@ -1,6 +1,5 @@
 using System;
 using SysaniaCommon;
-using MidaNo.Event;
 using MidaNo.Request;
 using MidaNo.RequestFactory.PackageRequestFactory;
 

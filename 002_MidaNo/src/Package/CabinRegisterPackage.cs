@@ -1,5 +1,4 @@
 using SysaniaCommon;
-using MidaNo.Event;
 using NormeTec;
 using MidaNo.Request;
 using ZenteRia.Config;

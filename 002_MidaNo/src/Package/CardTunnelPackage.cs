@@ -1,5 +1,5 @@
 using System;
-using MidaNo.Event;
+using ZenteRia.Model.Event;
 
 namespace MidaNo.Package
 {

@@ -12,7 +12,7 @@ namespace MidaNo.Package
             ClearDeviceInfoRequest cirr = currentDevice.getCurrentRequest(false) as ClearDeviceInfoRequest;
             // The current request is completed only when the reply confirms clearing for that
             // request's channel. Otherwise it stays pending.
-            if (ImportDll.Clear4GAccessDeviceInfoOk(buffer,cirr.tuunel))
+            if (cirr != null && ImportDll.Clear4GAccessDeviceInfoOk(buffer,cirr.tuunel))
             {
                 handleRequest();
             }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using MidaNo.Request;
 using SysaniaCommon;
 using System.Runtime.InteropServices;
-using MidaNo.Event;
+using ZenteRia.Model.Event;
 using ZenteRia.Events;
 
 

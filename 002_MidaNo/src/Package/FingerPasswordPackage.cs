@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using MidaNo.Event;
+using ZenteRia.Model.Event;
 using MidaNo.Request;
 
 namespace MidaNo.Package

@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using ZenteRia.Events.BaseEvents;
-using MidaNo.Event;
+using ZenteRia.Model.Event;
 using MidaNo.Request;
 
 namespace MidaNo.Package

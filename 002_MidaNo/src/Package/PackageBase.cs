@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using SysaniaCommon;
 using ZenteRia.Config;
 using NormeTec;
-using MidaNo.Event;
+using ZenteRia.Model.Event;
 using System.Threading;
 using MidaNo.Request;
 using MidaNo.RequestFactory.PackageRequestFactory;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using MidaNo.Event;
 using SysaniaCommon;
 using System.Runtime.InteropServices;
 

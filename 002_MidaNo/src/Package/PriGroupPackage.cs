@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using MidaNo.Event;
+using ZenteRia.Model.Event;
 
 namespace MidaNo.Package
 {
@@ -22,8 +22,7 @@ namespace MidaNo.Package
 
             for (int i = 0; i < count; i++)
             {
-                // ToInt32 truncates the pointer, so this works only in a 32-bit process.
-                System.IntPtr currentPoint = new System.IntPtr(buff.ToInt32() + i * MyStruct1Size);
+                System.IntPtr currentPoint = new System.IntPtr(buff.ToInt64() + i * MyStruct1Size);
                 MULTICARD t = (MULTICARD)Marshal.PtrToStructure(currentPoint, typeof(MULTICARD));
                 grouplist.Add(t);
             }

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using MidaNo.Event;
+using ZenteRia.Model.Event;
 using System.Data;
 using NormeTec;
 using MidaNo.Request;
@@ -8,6 +8,7 @@ using SysaniaCommon;
 using ZenteRia.Config;
 using System.Diagnostics;
 using MidaNo.RequestFactory.PackageRequestFactory;
+using ZenteRia.Model;
 
 namespace MidaNo.Package
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using MidaNo.Event;
-using ZenteRia.Events.BaseEvents;
-using ZenteRia.Events.Helper;
+using ZenteRia.Model.Event;
 
 namespace MidaNo.Package
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-using MidaNo.Event;
 
 namespace MidaNo.Package
 {
@@ -12,8 +11,7 @@ namespace MidaNo.Package
 
         protected int getWorkTimes(List<TIMEGROUP> times)
         {
-            // At most 16 records fit; as with the group list, the pointer arithmetic assumes a
-            // 32-bit process.
+            // At most 16 records fit.
             const int MAX_TIME = 16;
             int MyStruct1Size = Marshal.SizeOf(typeof(TIMEGROUP));
             int count = 0;
@@ -23,7 +21,7 @@ namespace MidaNo.Package
 
             for (int i = 0; i < count; i++)
             {
-                System.IntPtr currentPoint = new System.IntPtr(buff.ToInt32() + i * MyStruct1Size);
+                System.IntPtr currentPoint = new System.IntPtr(buff.ToInt64() + i * MyStruct1Size);
                 TIMEGROUP t = (TIMEGROUP)Marshal.PtrToStructure(currentPoint, typeof(TIMEGROUP));
                 times.Add(t);
             }

@@ -1,9 +1,5 @@
-using ZenteRia.Cabin;
 using SysaniaCommon;
 using ZenteRia.Config;
-using ZenteRia.Device;
-using MidaNo.Answer;
-using ZenteRia.Event;
 
 namespace MidaNo.Request
 {

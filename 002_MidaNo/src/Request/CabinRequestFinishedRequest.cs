@@ -1,6 +1,5 @@
 using SysaniaCommon;
 using ZenteRia.Config;
-using ZenteRia.Device;
 using System.Linq;
 
 namespace MidaNo.Request

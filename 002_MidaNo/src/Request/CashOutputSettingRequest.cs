@@ -7,7 +7,7 @@ namespace MidaNo.Request
     /// </summary>
     public class CashOutputSettingRequest : FourGAccessDeviceRequestBase
     {
-        public CashOutputSettingRequest(SysaniaDataLib.Device.DeviceBase device) : base(device) { }
+        public CashOutputSettingRequest(DeviceBase device) : base(device) { }
         public override string RequestName
         {
             get

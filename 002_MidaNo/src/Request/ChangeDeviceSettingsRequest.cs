@@ -5,6 +5,7 @@ using System.Net;
 using System.Runtime.InteropServices;
 using SysaniaCommon;
 using NormeTec;
+using ZenteRia.Model;
 namespace MidaNo.Request
 {
     /// <summary>

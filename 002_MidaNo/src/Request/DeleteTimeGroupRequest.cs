@@ -1,3 +1,4 @@
+using ZenteRia.Model.Event;
 namespace MidaNo.Request
 {
     /// <summary>
@@ -5,7 +6,7 @@ namespace MidaNo.Request
     /// </summary>
     public class DeleteTimeGroupRequest:TimeGroupRequest
     {
-        public DeleteTimeGroupRequest(SysaniaDataLib.Device.DeviceBase device,byte ti) : base(device) { currentGroup = ti; }
+        public DeleteTimeGroupRequest(DeviceBase device,byte ti) : base(device) { currentGroup = ti; }
 
         public override string RequestName
         {
@@ -40,12 +41,12 @@ namespace MidaNo.Request
             bool result = !tg.IsValidGroup();
             if (result)
             {
-                CurrentEvent = Event.GenerateEventType.UpdateTimeGroupOK;
+                CurrentEvent = GenerateEventType.UpdateTimeGroupOK;
                 return result;
             }
             else
             {
-                CurrentEvent = Event.GenerateEventType.UpdateTimeGroupFaild;
+                CurrentEvent = GenerateEventType.UpdateTimeGroupFaild;
                 return result;
             }
         }

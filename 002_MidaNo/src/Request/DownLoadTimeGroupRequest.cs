@@ -1,13 +1,8 @@
-using ZenteRia.Cabin;
 using SysaniaCommon;
 using ZenteRia.Config;
-using ZenteRia.Device;
 using System.Collections.Generic;
 using System.Linq;
-using ZenteRia.Command;
-using MidaNo.Answer;
-using ZenteRia.Event;
-using ZenteRia.Common;
+using ZenteRia.Model.Event;
 
 namespace MidaNo.Request
 {
@@ -72,12 +67,12 @@ namespace MidaNo.Request
             bool ret = base.handleTimeGroup(tg);
             if (ret)
             {
-                CurrentEvent = MidaNo.Event.GenerateEventType.UpdateTimeGroupOK;
+                CurrentEvent = GenerateEventType.UpdateTimeGroupOK;
                 return ret;
             }
             else
             {
-                CurrentEvent = MidaNo.Event.GenerateEventType.UpdateTimeGroupFaild;
+                CurrentEvent = GenerateEventType.UpdateTimeGroupFaild;
                 return ret;
             }
         }

@@ -10,7 +10,7 @@ namespace MidaNo.Request
     {
         private int lastri;
 
-        public FingerRequest(SysaniaDataLib.Device.DeviceBase device, int tun)
+        public FingerRequest(DeviceBase device, int tun)
             : base(device)
         {
             NeedAnswerRequest = false;
@@ -97,9 +97,9 @@ namespace MidaNo.Request
                 }
                 else
                 {
-                    // Once this row is sent, older pending rows on the same tunnel (ack above 200,
-                    // lower ri) get ack 101. Then this row is set to 254.
-                    localDataBase.localRequestOk(string.Format("update t_fingerrequest set ack={0} where ack>200 and ti={2} and ri<{1}   ", 101, ri, ti), null);
+                    // Once this row is sent, older pending rows on the same tunnel of this device
+                    // (ack above 200, lower ri) get ack 101. Then this row is set to 254.
+                    localDataBase.localRequestOk(string.Format("update t_fingerrequest set ack={0} where ack>200 and ti={2} and ri<{1} and di={3}", 101, ri, ti, accessDev.di), null);
                     localDataBase.localRequestOk(string.Format("update t_fingerRequest set ack={1} where ri={0}", ri, 254), null);
                 }
 

@@ -1,5 +1,3 @@
-using MidaNo.Common;
-using MidaNo.Structs;
 namespace MidaNo.Request
 {
     /// <summary>

@@ -7,7 +7,7 @@ namespace MidaNo.Request
     /// </summary>
     public class FourGSendAccessValidRequest : FourGAccessDeviceRequestBase
     {
-        public FourGSendAccessValidRequest(SysaniaDataLib.Device.DeviceBase device) : base(device) { }
+        public FourGSendAccessValidRequest(DeviceBase device) : base(device) { }
 
         public override string RequestName
         {
@@ -33,7 +33,7 @@ namespace MidaNo.Request
                 access[0] = 0x5a;
                 // Throws if the access column does not parse as a byte, that is 0 to 255.
                 access[1] = byte.Parse(valid.Rows[0][0].ToString());
-                this.acesssValue = access[0];
+                this.acesssValue = access[1];
                 result = ImportDll.setAccessValid(buffer, access);
             }
             return result;

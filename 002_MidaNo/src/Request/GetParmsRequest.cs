@@ -1,5 +1,3 @@
-using ZenteRia.Cabin;
-using ZenteRia.Device;
 
 namespace MidaNo.Request
 {

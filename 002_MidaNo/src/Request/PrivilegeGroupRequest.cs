@@ -9,7 +9,7 @@ namespace MidaNo.Request
     /// </summary>
     public class InsertPrivilegeGroupRequest : PrivilegeGroupRequest
     {
-        public InsertPrivilegeGroupRequest(SysaniaDataLib.Device.DeviceBase device,byte id) : base(device) { CurrentID = id; }
+        public InsertPrivilegeGroupRequest(DeviceBase device,byte id) : base(device) { CurrentID = id; }
 
         public override string RequestName
         {
@@ -25,7 +25,7 @@ namespace MidaNo.Request
     /// </summary>
     public class DeletePrivilegeGroupRequest:PrivilegeGroupRequest
     {
-        public DeletePrivilegeGroupRequest(SysaniaDataLib.Device.DeviceBase device,byte id) : base(device) {CurrentID = id;}
+        public DeletePrivilegeGroupRequest(DeviceBase device,byte id) : base(device) {CurrentID = id;}
 
         public override string RequestName
         {
@@ -65,7 +65,7 @@ namespace MidaNo.Request
     public class SendPriGroupRequest : PrivilegeGroupRequest
     {
         int MaxSend = 1;
-        public SendPriGroupRequest(SysaniaDataLib.Device.DeviceBase device) : base(device) { }
+        public SendPriGroupRequest(DeviceBase device) : base(device) { }
 
         public override string RequestName
         {
@@ -130,7 +130,7 @@ namespace MidaNo.Request
     /// </summary>
     public class UpdatePrivilegeGroupRequest : PrivilegeGroupRequest
     {
-        public UpdatePrivilegeGroupRequest(SysaniaDataLib.Device.DeviceBase device,byte id) : base(device) { CurrentID = id; }
+        public UpdatePrivilegeGroupRequest(DeviceBase device,byte id) : base(device) { CurrentID = id; }
 
         public override string RequestName
         {
@@ -160,7 +160,7 @@ namespace MidaNo.Request
     {
         protected bool specail;
 
-        public PrivilegeGroupRequest(SysaniaDataLib.Device.DeviceBase device) : base(device) { NeedAnswerRequest = true; }
+        public PrivilegeGroupRequest(DeviceBase device) : base(device) { NeedAnswerRequest = true; }
 
         /// <summary>
         /// 当前组合编号

@@ -1,4 +1,3 @@
-using MidaNo.Event;
 
 namespace MidaNo.Request
 {

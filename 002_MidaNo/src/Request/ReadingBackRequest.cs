@@ -7,7 +7,7 @@ namespace MidaNo.Request
     /// </summary>
     public class ReadingBackRequest : AccessDeviceRequestBase
     {
-        public ReadingBackRequest(SysaniaDataLib.Device.DeviceBase device)
+        public ReadingBackRequest(DeviceBase device)
             : base(device)
         {
             NeedAnswerRequest = false;

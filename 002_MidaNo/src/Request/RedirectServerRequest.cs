@@ -1,9 +1,6 @@
-using ZenteRia.Cabin;
-using ZenteRia.Device;
 using System;
 using System.Linq;
 using System.Runtime.InteropServices;
-using ZenteRia.Command;
 using System.Net;
 using ZenteRia.Config;
 

@@ -1,6 +1,6 @@
 using System.Linq;
 using System.Data;
-using MidaNo.Event;
+using ZenteRia.Model.Event;
 using NormeTec;
 using SysaniaCommon;
 

@@ -9,7 +9,7 @@ namespace MidaNo.Request
     public class SendAccessGroupRequest : AccessDeviceRequestBase
     {
         COMBO_GROUP combo;
-        public SendAccessGroupRequest(SysaniaDataLib.Device.DeviceBase device) : base(device) { }
+        public SendAccessGroupRequest(DeviceBase device) : base(device) { }
 
         public override string RequestName
         {

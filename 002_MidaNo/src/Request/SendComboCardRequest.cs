@@ -1,5 +1,4 @@
 using SysaniaCommon;
-using ZenteRia.TableInfo;
 using System;
 using System.Data;
 using System.Linq;
@@ -15,7 +14,7 @@ namespace MidaNo.Request
         private long id;
         public byte[] tunnel;
         public Combo_Info combo;
-        public SendComboCardRequest(SysaniaDataLib.Device.DeviceBase device,long id) : base(device)
+        public SendComboCardRequest(DeviceBase device,long id) : base(device)
         {
             this.id = id;
             combo = new Combo_Info();

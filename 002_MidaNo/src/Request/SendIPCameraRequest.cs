@@ -14,7 +14,7 @@ namespace MidaNo.Request
         /// The device tunnel is zero-based, so tunnel 1 is sent as 0. A deleted request sends this
         /// object with only the tunnel set.
         /// </summary>
-        public SendIPCameraRequest(SysaniaDataLib.Device.DeviceBase device,int tunnel) : base(device) { combo = new IPCamera();combo.tunnel =(byte) (tunnel - 1);this.tunnel = tunnel; }
+        public SendIPCameraRequest(DeviceBase device,int tunnel) : base(device) { combo = new IPCamera();combo.tunnel =(byte) (tunnel - 1);this.tunnel = tunnel; }
         public bool deleted { get; set; }
         public int tunnel { get; set; }
         public override string RequestName

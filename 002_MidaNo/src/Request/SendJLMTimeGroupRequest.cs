@@ -1,10 +1,8 @@
 using SysaniaCommon;
 using ZenteRia.Config;
-using ZenteRia.Device;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ZenteRia.Command;
 
 namespace MidaNo.Request
 {

@@ -1,11 +1,7 @@
-using ZenteRia.Cabin;
 using SysaniaCommon;
 using ZenteRia.Config;
-using ZenteRia.Device;
 using System;
 using System.Linq;
-using MidaNo.Answer;
-using ZenteRia.Event;
 
 namespace MidaNo.Request
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
-using ZenteRia.MessageHandle;
 using SysaniaCommon;
 
 namespace MidaNo.Request
@@ -17,7 +16,7 @@ namespace MidaNo.Request
         /// <summary>
         /// sid is zero-based, so group 1 is sent as 0. There are always 15 card slots.
         /// </summary>
-        public SendNGroupRequest(SysaniaDataLib.Device.DeviceBase device,byte id) : base(device) { combo = new NGROUP();combo.sid =(byte) (id-1);combo.Cards = new long[15]; }
+        public SendNGroupRequest(DeviceBase device,byte id) : base(device) { combo = new NGROUP();combo.sid =(byte) (id-1);combo.Cards = new long[15]; }
         public bool deleted { get; set; }
         public override string RequestName
         {

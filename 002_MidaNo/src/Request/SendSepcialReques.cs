@@ -10,7 +10,7 @@ namespace MidaNo.Request
     public class SendSepcialReques : AccessDeviceRequestBase
     {
         ACCESSSEPCIAL sepcial;
-        public SendSepcialReques(SysaniaDataLib.Device.DeviceBase device,int id) : base(device) {
+        public SendSepcialReques(DeviceBase device,int id) : base(device) {
             sepcial = new ACCESSSEPCIAL();
                 this.id = id;
             // id 1 is the combination operation, sent as command 7. Any other id is the personal

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using NormeTec;
-using MidaNo.Event;
+using ZenteRia.Model.Event;
 
 namespace MidaNo.Request
 {

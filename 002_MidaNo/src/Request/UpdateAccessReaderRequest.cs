@@ -1,10 +1,6 @@
-using ZenteRia.Cabin;
 using SysaniaCommon;
 using ZenteRia.Config;
-using ZenteRia.Device;
 using System.Linq;
-using MidaNo.Answer;
-using ZenteRia.Event;
 
 namespace MidaNo.Request
 {

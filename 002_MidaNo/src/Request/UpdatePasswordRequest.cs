@@ -1,6 +1,5 @@
 using SysaniaCommon;
 using ZenteRia.Config;
-using ZenteRia.Device;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,5 +1,5 @@
 using System.Linq;
-using MidaNo.Event;
+using ZenteRia.Model.Event;
 
 namespace MidaNo.Request
 {

@@ -1,16 +1,12 @@
 using System;
 using System.Collections.Generic;
 using SysaniaCommon;
-using MidaNo.Event;
+using ZenteRia.Model.Event;
 using NormeTec;
-using ZenteRia.ChangYan;
-using ZenteRia.Event;
 using System.Threading;
-using ZenteRia.Common;
-using MidaNo.Common;
 using MidaNo.Message;
 using MidaNo.XinChen;
-using MidaNo.Answer;
+using ZenteRia.Model.Message;
 
 namespace MidaNo.Request
 {
@@ -241,7 +237,7 @@ namespace MidaNo.Request
                         }
 
                         // Device status codes are offset by 8192 to form the event code.
-                        var sendEvent = MidaNo.Event.ReportInfoFactory.Instance.generateEvent(XinChenDevice, reportEvent, evt.Status + 8192);
+                        var sendEvent = ReportInfoFactory.Instance.generateEvent(XinChenDevice, reportEvent, evt.Status + 8192);
                         if (sendEvent != null)
                         {
                             listCmd.Add(sendEvent.eventGenerateCommand());

@@ -4,9 +4,24 @@ using MidaNo.RequestFactory.PackageRequestFactory;
 using MidaNo.Message;
 using System;
 using System.Linq;
+using ZenteRia.Model.Message;
+using ZenteRia.Model.RequestFactory;
+using MidaNo.RequestFactory.ClientRequestFactory.NewAccess.AccessTunnelOP;
+using MidaNo.RequestFactory.ClientRequestFactory.NewAccess.ClientNonSqlPackageHandler;
+using MidaNo.RequestFactory.ClientRequestFactory.NewAccess.NewTimeGroup;
+using MidaNo.RequestFactory.ClientRequestFactory.NewAccess.TunnelCmd;
+using MidaNo.RequestFactory.ClientRequestFactory.NewAccess.TunnelCombo;
+using MidaNo.RequestFactory.ClientRequestFactory.NewAccess.TunnelCopyFinger;
+using MidaNo.RequestFactory.ClientRequestFactory.NewAccess.TunnelHoliday;
+using MidaNo.RequestFactory.ClientRequestFactory.NewAccess.TunnelPassword;
+using MidaNo.RequestFactory.ClientRequestFactory.NewAccess.TunnelPri;
+using MidaNo.RequestFactory.ClientRequestFactory.NewAccess.TunnelSchedule;
+using MidaNo.RequestFactory.ClientRequestFactory.NewAccess.TunnelTime;
 
 namespace MidaNo.RequestFactory
 {
+    using PackageType = ZenteRia.NewAccess.Constant.PackageType;
+
     /// <summary>
     /// Entry point that turns either a client SQL message or a ready-made package factory into a
     /// request factory whose handleFactory has already run.
@@ -14,8 +29,8 @@ namespace MidaNo.RequestFactory
     public class RequestFactoryManagement
     {
         /// <summary>
-        /// Returns null when obj is neither an InputSqlNoInqueryMessage nor a
-        /// PackageRequestFactoryBase, so callers must check for null.
+        /// Returns null when obj is neither an InputSqlNoInqueryMessage, an InputNonSqlMessage nor
+        /// a PackageRequestFactoryBase, so callers must check for null.
         /// </summary>
         public static RequestFactoryBase GetRequestFactory(Object obj)
         {
@@ -23,6 +38,11 @@ namespace MidaNo.RequestFactory
             if (inputMessage != null)
             {
                 return getRequestFactoryFromClinet(inputMessage);
+            }
+            InputNonSqlMessage nonSqlMessage = obj as InputNonSqlMessage;
+            if (nonSqlMessage != null)
+            {
+                return getRequestFactoryFromNonSql(nonSqlMessage);
             }
             PackageRequestFactoryBase other = obj as PackageRequestFactoryBase;
             if (other != null)
@@ -153,6 +173,37 @@ namespace MidaNo.RequestFactory
                         case "cameras":
                             handle = new CameraRequestFactoryHandle(type);
                             break;
+                        case "tunnel_pri":
+                            handle = new TunnelPriRequestFactoryHandle(type);
+                            break;
+                        case "tunnel_time":
+                            handle = new TunnelTimeRequestFactoryHandle(type);
+                            break;
+                        case "tunnel_combo":
+                            handle = new TunnelComboRequestFactoryHandle(type);
+                            break;
+                        case "tunnel_schedule":
+                            handle = new TunnelScheduleRequestFactoryHandle(type);
+                            break;
+                        case "tunnel_holiday":
+                        case "tunnel_holiday_ids":
+                            handle = new TunnelHolidayRequestFactoryHandle(tag.ToLower(), type);
+                            break;
+                        case "tunnel_password":
+                            handle = new TunnelPasswordRequestFactoryHandle(type);
+                            break;
+                        case "tunnel_cmd":
+                            handle = new TunnelCmdRequestFactoryHandle(type);
+                            break;
+                        case "tunnel_copy_finger":
+                            handle = new TunnelCopyFingerRequestFactoryHandle(type);
+                            break;
+                        case "n_timegroup":
+                            handle = new NewTimeGroupRequestFactoryHandle(type);
+                            break;
+                        case "access_tunnel":
+                            handle = new AccessTunnelFactoryHandle(type);
+                            break;
                     }
                 }
             }
@@ -160,6 +211,58 @@ namespace MidaNo.RequestFactory
             {
                 // A handle may still return null for a statement kind it does not support, for
                 // example a handle that serves only updates.
+                RequestFactoryBase factory = handle.getRequestFactory(message);
+                if (factory != null)
+                {
+                    factory.handleFactory();
+                }
+                return factory;
+            }
+            return null;
+        }
+        /// <summary>
+        /// The command's package type selects the handle; a handle may still give null (for
+        /// example an emergency close outside linked mode).
+        /// </summary>
+        private static RequestFactoryBase getRequestFactoryFromNonSql(InputNonSqlMessage message)
+        {
+            PackageType type = message.getPackageType();
+            NonSqlRequestFactoryHandleBase handle = null;
+            switch (type)
+            {
+                case PackageType.UNLOCKING_PACKAGE:
+                    handle = new TheRemoteUnlockFactoryHandle(type);
+                    break;
+                case PackageType.EMERGENCY_OPEN_PACKAGE:
+                    handle = new TheRemoteEmergencyOpenFactoryHandle(type);
+                    break;
+                case PackageType.EMERGENCY_CLOSE_PACKAGE:
+                    handle = new TheRemoteEmergencyCloseFactoryHandle(type);
+                    break;
+                case PackageType.EMERGENCY_RESET_PACKAGE:
+                    handle = new TheRemoteEmergencyResetFactoryHandle(type);
+                    break;
+                case PackageType.INPUT_PACKAGE:
+                    handle = new RequstToUploadFingerFactoryHandle(type);
+                    break;
+                case PackageType.ISSUED_FINGERPRINT_PACKAGE:
+                    handle = new IssuedByTheFingerprintFactoryHandle(type);
+                    break;
+                case PackageType.MANUAL_PRI_SYNC_PACKAGE:
+                    handle = new ManualSendPriSyncFactoryHandler(type);
+                    break;
+                case PackageType.GetIOEventOpen:
+                case PackageType.GetEventOpen:
+                case PackageType.Private:
+                case PackageType.Group:
+                    handle = new NewAccessDevCompoundCmdFactoryHandler(type);
+                    break;
+                case PackageType.SendVerifyAccessPrivilegePackage:
+                    handle = new PublicClientNoSqlCmdFactoryHandler(type);
+                    break;
+            }
+            if (handle != null)
+            {
                 RequestFactoryBase factory = handle.getRequestFactory(message);
                 if (factory != null)
                 {

@@ -1,5 +1,4 @@
 using ZenteRia.Model.Event;
-using ZenteRia.NewAccess.Model;
 using System;
 
 namespace ZenteRia.Model.Event

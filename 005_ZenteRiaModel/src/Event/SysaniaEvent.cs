@@ -5,7 +5,6 @@ namespace ZenteRia.Model.Event
     using System.Collections.Generic;
     using System.Linq;
 
-    using ZenteRia.NewAccess.Model;
     using NormeTec;
 
     /// <summary>

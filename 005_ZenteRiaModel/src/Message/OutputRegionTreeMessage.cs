@@ -1,5 +1,3 @@
-using ZenteRia.Model.ControllerService;
-using ZenteRia.NewAccess.Model;
 using System;
 using System.Collections.Generic;
 using System.Linq;

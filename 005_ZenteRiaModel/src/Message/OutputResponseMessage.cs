@@ -1,3 +1,5 @@
+using System.Text;
+
 namespace ZenteRia.Model.Message
 {
     /// <summary>
@@ -16,5 +18,23 @@ namespace ZenteRia.Model.Message
         public string SourceNameEnd = @"</Source>";
 
         public string requestType { get; set; }
+    }
+
+    public abstract class OutPutResponseNoDataTableMessage : OutPutResponseMessage
+    {
+        public override void fillData(object data)
+        {
+            this.Result = data.ToString();
+            StringBuilder sb = new StringBuilder();
+            sb.AppendLine(Header);
+            sb.AppendLine(string.Format("{0}{1}{2}", RequestIDStart, Ri, RequestIDEnd));
+            sb.AppendLine(string.Format("{0}{1}{2}", RequestTypeStart, requestType, RequestTypeEnd));
+            sb.AppendLine(string.Format("{0}{1}{2}", SourceName, SourceData, SourceNameEnd));
+            sb.AppendLine(string.Format("{0}{1}{2}", ResultStart, Result, ResultEnd));
+            sb.AppendLine(Footer);
+            this.Message = sb.ToString();
+        }
+        protected string ResultStart = "<Result>";
+        protected string ResultEnd = "</Result>";
     }
 }

@@ -49,7 +49,7 @@ namespace ZenteRia.NewAccess.Network
                 int temptotalB = 0;
 
                 temptotalB = tempDataLenth;
-                if (tempDataLenth >= 6) {
+                if (tempDataLenth > 6) {
                     TotalBytes = getTotalLenght(tempData);     
                     if (temptotalB >= TotalBytes)
                     {

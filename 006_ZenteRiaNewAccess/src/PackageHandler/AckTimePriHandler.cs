@@ -38,14 +38,14 @@ namespace ZenteRia.NewAccess.PackageHandler
                     if (package.client.unfinishedDatas.ContainsKey(package.tunnelIndex))
                     {
                         var temp = package.client.unfinishedDatas[package.tunnelIndex];
-                        // Key 3 marks a pending multi-part transfer for this tunnel index.
-                        if (temp.ContainsKey(3))
+                        // A pending multi-part transfer of the command this reply answers.
+                        if (temp.ContainsKey((byte)(package.packageType - 0x80)))
                         {
 
                             //对传输未完成情况处理
-                            if (temp[3].isFinished)
+                            if (temp[(byte)(package.packageType - 0x80)].isFinished)
                             {
-                                temp.Remove(3);
+                                temp.Remove((byte)(package.packageType - 0x80));
                                 if (temp.Count == 0)
                                 {
                                     package.client.unfinishedDatas.TryRemove(package.tunnelIndex, out temp);

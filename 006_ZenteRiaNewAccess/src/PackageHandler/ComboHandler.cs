@@ -1,6 +1,5 @@
 using ZenteRia.NewAccess.Dto;
 using ZenteRia.NewAccess.Model;
-using ZenteRia.NewAccess.Model.custom;
 using ZenteRia.NewAccess.Package;
 using ZenteRia.NewAccess.Service;
 using System;

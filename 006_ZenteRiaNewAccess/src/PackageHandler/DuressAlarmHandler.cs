@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using ZenteRia.NewAccess.Dto;
 using ZenteRia.NewAccess.Package;
-using ZenteRia.NewAccess.Model.custom;
 using ZenteRia.NewAccess.Model;
 using ZenteRia.NewAccess.Service;
 using SysaniaCommon;

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using ZenteRia.NewAccess.Dto;
 using ZenteRia.NewAccess.Package;
 using ZenteRia.NewAccess.Model.common;
+using MidaNo;
 using ZenteRia.Model;
 using ZenteRia.Model.Event;
 using ZenteRia.NewAccess.Package.Send;

@@ -5,7 +5,6 @@ using ZenteRia.NewAccess.Dto;
 using ZenteRia.NewAccess.Job;
 using ZenteRia.NewAccess.Model;
 using ZenteRia.NewAccess.Model.common;
-using ZenteRia.NewAccess.Model.custom;
 using ZenteRia.NewAccess.NewAccessExceptions;
 using ZenteRia.NewAccess.Network;
 using ZenteRia.NewAccess.Package;
@@ -20,6 +19,8 @@ using System.Runtime.InteropServices.WindowsRuntime;
 
 namespace ZenteRia.NewAccess.PackageHandler
 {
+	using AckType = ZenteRia.NewAccess.Package.Send.AckType;
+
 	/// <summary>
 	/// This is the base for packet handlers. It splits each raw payload into fixed-length records,
 	/// runs the subclass, and then moves the client on to its next queued instruction.
@@ -104,16 +105,9 @@ namespace ZenteRia.NewAccess.PackageHandler
            
             bool returnVal = true;
             // Only reply packet types above THIRD are checked. The command they answer is marked
-            // as acknowledged before the busy check runs.
+            // as acknowledged unless the device answers busy.
             if (package.packageType > PackageType.THIRD)
             {
-                //确认报文
-                if (package.responsiveForCmd != null && package.responsiveForCmd is SendTunnelPackage)
-                {
-                    SendTunnelPackage temp = (SendTunnelPackage) package.responsiveForCmd;
-                    temp.updateCmdAckTypeByEtm(AckType.ACK_SUCCESS, temp.etm);
-                
-                }
                 var list = itemsToBytesList(dataList);
                 // If the first record begins with 0x02, the device reports that it is busy. The
                 // tunnel control is reset so that it does not stay busy, operators are notified,
@@ -130,6 +124,13 @@ namespace ZenteRia.NewAccess.PackageHandler
 				   $"设备{package.client.currentDev.deviceName} -> 通道逻辑ID：{package.tunnelId} 通道索引：{package.tunnelIndex} {(package.responsiveForCmd!=null ? "指令："+package.responsiveForCmd.packageName+"尚未执行完成！" : "")} 设备正忙，不再执行该通道后续指令。",
 				   $"设备{package.client.currentDev.deviceName}");
 
+                }
+                //确认报文
+                else if (package.responsiveForCmd != null && package.responsiveForCmd is SendTunnelPackage)
+                {
+                    SendTunnelPackage temp = (SendTunnelPackage) package.responsiveForCmd;
+                    temp.updateCmdAckTypeByEtm(AckType.ACK_SUCCESS, temp.etm);
+                
                 }
             }
             

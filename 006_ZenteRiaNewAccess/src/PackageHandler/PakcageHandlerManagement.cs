@@ -30,6 +30,8 @@ namespace ZenteRia.NewAccess.PackageHandler
 
         AckPriHandler ackPri = new AckPriHandler();
         AckTimePriHandler ackTime = new AckTimePriHandler();
+        SyncTimeHandler syncTime = new SyncTimeHandler();
+        QueryDeviceHandler queryDevice = new QueryDeviceHandler();
 
         RequestCenterValidationHandler centerVlidationHandler = new RequestCenterValidationHandler();
         AckUnlockInstructionHandler ackUnlockInstructionHandler = new AckUnlockInstructionHandler();
@@ -67,6 +69,10 @@ namespace ZenteRia.NewAccess.PackageHandler
                     return eventH;
                 case PackageType.ACK_Register:
                     return register;
+                case PackageType.ACK_SyncTimeCmd:
+                    return syncTime;
+                case PackageType.ACK_QueryDevice:
+                    return queryDevice;
                 case PackageType.VerifyTime:
                     return verifyTime;
                 case PackageType.VerifyPri:

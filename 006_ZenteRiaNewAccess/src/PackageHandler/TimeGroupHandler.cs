@@ -3,7 +3,6 @@ using ZenteRia.Model.Event;
 using ZenteRia.NewAccess.Dto;
 using ZenteRia.NewAccess.Model;
 using ZenteRia.NewAccess.Model.common;
-using ZenteRia.NewAccess.Model.custom;
 using ZenteRia.NewAccess.Package;
 using ZenteRia.NewAccess.Package.Send;
 using ZenteRia.NewAccess.Service;

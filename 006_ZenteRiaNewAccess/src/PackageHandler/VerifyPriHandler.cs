@@ -2,7 +2,6 @@ using SysaniaCommon;
 using ZenteRia.NewAccess.Dto;
 using ZenteRia.NewAccess.Model;
 using ZenteRia.NewAccess.Model.common;
-using ZenteRia.NewAccess.Model.custom;
 using ZenteRia.NewAccess.Package;
 using ZenteRia.NewAccess.Package.Send;
 using ZenteRia.NewAccess.Service;

@@ -1,7 +1,6 @@
 using SysaniaCommon;
 using ZenteRia.NewAccess.Dto;
 using ZenteRia.NewAccess.Model;
-using ZenteRia.NewAccess.Model.custom;
 using ZenteRia.NewAccess.Package;
 using ZenteRia.NewAccess.Service;
 using System;

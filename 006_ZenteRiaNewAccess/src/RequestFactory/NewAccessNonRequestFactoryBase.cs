@@ -1,7 +1,6 @@
 using ZenteRia.Model.Message;
 using ZenteRia.Model.RequestFactory;
 using ZenteRia.NewAccess.Constant;
-using ZenteRia.NewAccess.Interface;
 using ZenteRia.NewAccess.Model;
 using ZenteRia.NewAccess.Package.Send;
 using System;
@@ -44,19 +43,19 @@ namespace ZenteRia.NewAccess.RequestFactory
                         }
                         else
                         {
-                            requestList.Add(new SendRequestGetFinger(message));
+                            requestList.Add(new SendRequestGetFinger(message, message.getEmt()));
                         }
 
                     }
                     break;
                 case PackageType.ISSUED_FINGERPRINT_PACKAGE:
                     {
-                        requestList.Add(new SendIssuedByTheFingerprintPackage(message));
+                        requestList.Add(new SendIssuedByTheFingerprintPackage(message, message.getEmt()));
                     }
                     break;
                 case PackageType.UNLOCKING_PACKAGE:
                     {
-                        requestList.Add(new SendTheRemoteUnlockPackage(message));
+                        requestList.Add(new SendTheRemoteUnlockPackage(message, message.getEmt()));
                     }
                     break;
                 // Unknown package types add nothing, so haveRequest stays false.

@@ -6,6 +6,7 @@ using ZenteRia.NewAccess.Model;
 using ZenteRia.NewAccess.Package.Send;
 using ZenteRia.NewAccess.Service;
 using System;
+using MidaNo.Message;
 
 namespace ZenteRia.NewAccess.RequestFactory
 {
@@ -32,14 +33,14 @@ namespace ZenteRia.NewAccess.RequestFactory
                     {
                         // Not reached, since USER_PRI is filtered out by the outer check.
                         case DeviceRequestType.USER_PRI:
-                            this.requestList.Add(new SendPriPackage(item.tunnelId));
+                            this.requestList.Add(new SendPriPackage(item.tunnelId, messgae.getEmt()));
                             break;
                         case DeviceRequestType.COMBO:
-                            this.requestList.Add(new SendComboPackage(item.tunnelId));
+                            this.requestList.Add(new SendComboPackage(item.tunnelId, messgae.getEmt()));
                             break;
 
                         case DeviceRequestType.TIME_GROUPE:
-                            this.requestList.Add(new SendTunnelTime(item.tunnelId));
+                            this.requestList.Add(new SendTunnelTime(item.tunnelId, messgae.getEmt()));
                             break;
 
                         case DeviceRequestType.HOLLIDAY:
@@ -66,13 +67,13 @@ namespace ZenteRia.NewAccess.RequestFactory
         }
 
         /// <summary>
-        /// UPDATE reads tunnel_id from the SET values, other statements from the WHERE condition;
+        /// INSERT reads tunnel_id from the inserted values (getParms), other statements from the WHERE condition;
         /// an empty value gives 0 and a non-numeric one makes int.Parse throw.
         /// </summary>
         public int getTunnelId(SqlType sqlType)
         {
             string tunnelId = "";
-            if (sqlType== SqlType.UPDATE)
+            if (sqlType== SqlType.Insert)
             {
                 tunnelId = getParmsValue("tunnel_id");
             }
@@ -116,7 +117,7 @@ namespace ZenteRia.NewAccess.RequestFactory
             {
                 for (int i = 0; i < keys.Length; i++)
                 {
-                    Parms.Add(keys[i].Trim(), values[i].Trim('\''));
+                    Parms.Add(keys[i].Trim(), values[i].Trim().Trim('\''));
                 }
             }
 

@@ -5,6 +5,7 @@ using System.Text;
 using ZenteRia.Model.Message;
 using ZenteRia.Model.RequestFactory;
 using ZenteRia.NewAccess.Package.Send;
+using MidaNo.Message;
 
 namespace ZenteRia.NewAccess.RequestFactory
 {

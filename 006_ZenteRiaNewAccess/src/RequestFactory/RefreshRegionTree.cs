@@ -5,6 +5,7 @@ using ZenteRia.NewAccess.Constant;
 using ZenteRia.NewAccess.Model;
 using ZenteRia.NewAccess.RequestFactory;
 using ZenteRia.NewAccess.Service;
+using MidaNo.Message;
 namespace ZenteRia.NewAccess.RequestFactory
 {
     /// <summary>

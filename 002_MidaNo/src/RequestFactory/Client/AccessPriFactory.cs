@@ -2,8 +2,8 @@ using MidaNo.RequestFactory;
 using MidaNo.Message;
 using MidaNo.Request;
 using MidaNo.ControllerRequest.AccessDevice.FourG;
-using MidaNo.Message.SendRequest;
 using System.Collections.Generic;
+using ZenteRia.Model.RequestFactory;
 
 namespace MidaNo.RequestFactory.Client
 {

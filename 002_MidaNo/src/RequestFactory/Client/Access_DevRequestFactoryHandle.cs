@@ -1,4 +1,5 @@
 using MidaNo.Message;
+using ZenteRia.Model.RequestFactory;
 
 namespace MidaNo.RequestFactory.Client
 {

@@ -2,8 +2,7 @@ using MidaNo.RequestFactory;
 using MidaNo.Message;
 using MidaNo.Request;
 using MidaNo.ControllerRequest.AccessDevice.FourG;
-using MidaNo.ControllerRequest.BM;
-using MidaNo.Message.SendRequest;
+using ZenteRia.Model.RequestFactory;
 
 namespace MidaNo.RequestFactory.Client
 {

@@ -2,11 +2,11 @@ using MidaNo.RequestFactory;
 using MidaNo.Message;
 using MidaNo.Request;
 using MidaNo.ControllerRequest.AccessDevice.FourG;
-using MidaNo.Message.SendRequest;
 using System.Collections.Generic;
 using System.Linq;
 using NormeTec;
 using System.Data;
+using ZenteRia.Model.RequestFactory;
 namespace MidaNo.RequestFactory.Client
 {
    public  class Cabin_RequestdUpdateRequestFactory : UpdateRequestFactoryBase

@@ -1,6 +1,7 @@
 using MidaNo.RequestFactory;
 using MidaNo.Message;
 using MidaNo.Request;
+using ZenteRia.Model.RequestFactory;
 
 namespace MidaNo.RequestFactory.Client
 {

@@ -3,7 +3,7 @@ using SysaniaCommon.Text;
 using MidaNo.Message;
 using SysaniaCommon;
 
-namespace MidaNo.RequestFactory.Client
+namespace ZenteRia.Model.RequestFactory
 {
     /// <summary>
     /// Parses a non-query command into setting pairs and where-clause pairs. Each is parsed lazily
@@ -188,10 +188,11 @@ namespace MidaNo.RequestFactory.Client
                 getDic.TryGetValue(key, out value);
                 // A value containing @ names a bound parameter, and its real value is looked up in
                 // the message parameters. For example, di=@di returns the value stored under
-                // "@di". A missing entry lands in the catch and yields an empty string.
+                // "di" (the client's <di> tag). A missing entry lands in the catch and yields an
+                // empty string.
                 if (!string.IsNullOrWhiteSpace(value) && value.Contains("@"))
                 {
-                    return messgae.Parms[value].ToString();
+                    return messgae.Parms[value.Trim().TrimStart('@')].ToString();
                 }
             }
             catch { return string.Empty; }

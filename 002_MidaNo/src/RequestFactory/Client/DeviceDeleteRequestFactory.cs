@@ -1,6 +1,5 @@
 using MidaNo.Message;
 using MidaNo.Request;
-using ZenteRia.Events.BaseEvents;
 
 namespace MidaNo.RequestFactory.Client
 {

@@ -2,7 +2,6 @@ using MidaNo.RequestFactory;
 using MidaNo.Message;
 using MidaNo.Request;
 using MidaNo.ControllerRequest.AccessDevice.FourG;
-using MidaNo.Message.SendRequest;
 
 
 namespace MidaNo.RequestFactory.Client

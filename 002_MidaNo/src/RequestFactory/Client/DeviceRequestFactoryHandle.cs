@@ -1,5 +1,6 @@
 using MidaNo.RequestFactory.Client;
 using MidaNo.Message;
+using ZenteRia.Model.RequestFactory;
 
 namespace MidaNo.RequestFactory.Client
 {

@@ -33,8 +33,7 @@ namespace MidaNo.RequestFactory.Client
         }
         protected override void handleDelete()
         {
-            // All rows are read, so a device that appears more than once is added more than once.
-            DataTable di_table = DataBaseRequestHandleCenter.Instance.localRequestDataTable("select di from t_accesspri ", null);
+            DataTable di_table = DataBaseRequestHandleCenter.Instance.localRequestDataTable("select distinct di from t_accesspri ", null);
             if (di_table != null)
             {
                 foreach (DataRow row in di_table.Rows)

@@ -2,9 +2,9 @@ using MidaNo.RequestFactory;
 using MidaNo.Message;
 using MidaNo.Request;
 using MidaNo.ControllerRequest.AccessDevice.FourG;
-using MidaNo.Message.SendRequest;
 using System.Collections.Generic;
 using NormeTec;
+using ZenteRia.Model.RequestFactory;
 
 namespace MidaNo.RequestFactory.Client
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using MidaNo.Request;
-using ZenteRia.Events.ServerError;
 using SysaniaCommon;
 
 namespace MidaNo.RequestFactory.Client

@@ -25,10 +25,9 @@ namespace MidaNo.RequestFactory.Client
 
         protected override void handleDelete()
         {
-            // The delete condition is not read: every di in t_accesspri is queued, one entry per
-            // row, so a device with several rows is added more than once. Blank, non-numeric and
-            // non-positive values are skipped.
-            DataTable dt= DataBaseRequestHandleCenter.Instance.localRequestDataTable(@"select di from t_accesspri ",null);
+            // The delete condition is not read: every di in t_accesspri is queued once. Blank,
+            // non-numeric and non-positive values are skipped.
+            DataTable dt= DataBaseRequestHandleCenter.Instance.localRequestDataTable(@"select distinct di from t_accesspri ",null);
             if (dt != null)
             {
                 foreach (DataRow row in dt.Rows)

@@ -1,5 +1,6 @@
 using MidaNo.Message;
 using MidaNo.RequestFactory.Client;
+using ZenteRia.Model.RequestFactory;
 
 namespace MidaNo.RequestFactory.Client
 {

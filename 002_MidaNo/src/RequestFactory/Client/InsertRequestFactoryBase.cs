@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using SysaniaCommon.Text;
 using MidaNo.Message;
 using SysaniaCommon;
+using ZenteRia.Model.RequestFactory;
 
 namespace MidaNo.RequestFactory.Client
 {
@@ -53,7 +54,7 @@ namespace MidaNo.RequestFactory.Client
                         {
                             // Values are trimmed of spaces and single quotes. For example, '12'
                             // becomes 12. A duplicate column name makes Add throw.
-                            Parms.Add(tableItems[i].Trim(), valuesItems[i].Trim(new char[] { '\'' }));
+                            Parms.Add(tableItems[i].Trim(), valuesItems[i].Trim().Trim(new char[] { '\'' }));
                         }
                     }
                     else
@@ -71,7 +72,7 @@ namespace MidaNo.RequestFactory.Client
                     {
                         for (int i = 0; i < keyItems.Length; i++)
                         {
-                            Parms.Add(keyItems[i].Trim(), valuesItems[i].Trim(new char[] { '\'' }));
+                            Parms.Add(keyItems[i].Trim(), valuesItems[i].Trim().Trim(new char[] { '\'' }));
                         }
                     }
                     else

@@ -1,4 +1,5 @@
 using MidaNo.Request;
+using ZenteRia.Model.RequestFactory;
 
 namespace MidaNo.RequestFactory.PackageRequestFactory
 {

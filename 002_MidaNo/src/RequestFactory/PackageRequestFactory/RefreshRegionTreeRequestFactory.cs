@@ -1,5 +1,6 @@
 using MidaNo.Message;
 using MidaNo.Request;
+using ZenteRia.Model.Message;
 
 namespace MidaNo.RequestFactory.PackageRequestFactory
 {

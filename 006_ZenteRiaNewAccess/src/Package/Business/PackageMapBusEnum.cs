@@ -25,5 +25,9 @@ namespace ZenteRia.NewAccess.Package.Business
         /// the declaration order.
         /// </summary>
         UploadDevVersion = 0x500D,
+
+        getDevFGOk = SyncDevFGCmd,
+
+        getDevVersionOK = UploadDevVersion,
     }
 }

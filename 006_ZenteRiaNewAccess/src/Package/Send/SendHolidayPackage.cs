@@ -2,7 +2,6 @@ namespace ZenteRia.NewAccess.Package.Send
 {
     using System.Collections.Generic;
 
-    using SysaniaCommon;
 
     using ZenteRia.NewAccess.Constant;
     using ZenteRia.NewAccess.Model;

@@ -2,7 +2,6 @@ namespace ZenteRia.NewAccess.Package.Send
 {
     using System.Collections.Generic;
 
-    using SysaniaCommon;
 
     using NormeTec;
 

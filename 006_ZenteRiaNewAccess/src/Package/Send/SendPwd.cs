@@ -5,7 +5,6 @@ namespace ZenteRia.NewAccess.Package.Send
     using ZenteRia.NewAccess.Service;
     using SysaniaCommon.Text;
     using System.Collections.Generic;
-    using SysaniaCommon;
 
     /// <summary>
     /// 密码包

@@ -2,6 +2,7 @@ using ZenteRia.Model.Message;
 using ZenteRia.Model.RequestFactory;
 using ZenteRia.NewAccess.Constant;
 using ZenteRia.NewAccess.RequestFactory;
+using MidaNo.Message;
 
 namespace MidaNo.RequestFactory.ClientRequestFactory.NewAccess.AccessTunnelOP
 {

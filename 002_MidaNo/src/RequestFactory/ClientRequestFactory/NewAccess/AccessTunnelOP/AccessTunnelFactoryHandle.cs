@@ -1,6 +1,7 @@
 using ZenteRia.Model.Message;
 using ZenteRia.Model.RequestFactory;
 using ZenteRia.NewAccess.RequestFactory;
+using MidaNo.Message;
 
 namespace MidaNo.RequestFactory.ClientRequestFactory.NewAccess.AccessTunnelOP
 {
@@ -15,7 +16,7 @@ namespace MidaNo.RequestFactory.ClientRequestFactory.NewAccess.AccessTunnelOP
         /// </summary>
         public override ZenteRia.Model.RequestFactory.RequestFactoryBase getRequestFactory(InputSqlNoInqueryMessage message)
         {
-            if (this.type == SqlType.OpDelete)
+            if (this.type == SqlType.Delete)
             {
                 return new AccessTunnelDeleteRequestFactory(message, this.type);
             }

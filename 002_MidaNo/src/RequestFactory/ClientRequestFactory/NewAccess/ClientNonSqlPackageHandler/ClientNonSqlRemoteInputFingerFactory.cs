@@ -1,6 +1,5 @@
 using ZenteRia.Model.Message;
 using ZenteRia.NewAccess.RequestFactory;
-using ZenteRia.NewAccess.Tunnel;
 
 namespace MidaNo.RequestFactory.ClientRequestFactory.NewAccess.ClientNonSqlPackageHandler
 {

@@ -6,6 +6,9 @@ using ZenteRia.Model.Message;
 
 namespace MidaNo.RequestFactory.ClientRequestFactory.NewAccess.ClientNonSqlPackageHandler
 {
+    // MidaNo.PackageType (enclosing namespace) would win over the using of ZenteRia.NewAccess.Constant
+    using PackageType = ZenteRia.NewAccess.Constant.PackageType;
+
     public class IssuedByTheFingerprintFactoryHandle : NonSqlRequestFactoryHandleBase
     {
         public IssuedByTheFingerprintFactoryHandle(PackageType type) : base(type)

@@ -2,7 +2,6 @@ using SysaniaCommon;
 using NormeTec;
 using MidaNo.Message.MsgModle;
 using MidaNo.Message.OutPut;
-using ZenteRia.Model.Factory.Event;
 using ZenteRia.Model.Message;
 using ZenteRia.NewAccess.Constant;
 using ZenteRia.NewAccess.Model;
@@ -10,7 +9,6 @@ using ZenteRia.NewAccess.Package.Business;
 using ZenteRia.NewAccess.Package.Send;
 using ZenteRia.NewAccess.RequestFactory;
 using ZenteRia.NewAccess.Service;
-using ZenteRia.NewAccess.Service.Person;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -60,7 +58,7 @@ namespace MidaNo.RequestFactory.ClientRequestFactory.NewAccess.ClientNonSqlPacka
             // and the log text.
             string tunnelIds = string.Join(",",tunnelRequests.Select(obj => { return obj.tunnelId.ToString(); }));
             OutputSysaniaServerGenericityMsg<ProgressBarMsgModel> outputModel = new OutputSysaniaServerGenericityMsg<ProgressBarMsgModel>(SysaniaMessageType.SysaniaServerMsg.GetName());
-            outputModel.PopupEventModelType = (int)PopupEventModelType.显示进度条;
+            outputModel.PopupEventModelType = (int)PopupEventModelType.progressbar_popup;
             outputModel.t = new ProgressBarMsgModel();
             // The maximum equals the number of requests, so the client advances once per tunnel.
             outputModel.t.Maximum = tunnelRequests.Count;

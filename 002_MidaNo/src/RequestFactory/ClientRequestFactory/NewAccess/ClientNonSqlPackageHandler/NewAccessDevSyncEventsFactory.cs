@@ -1,6 +1,7 @@
 using SysaniaCommon;
 using NormeTec;
 using ZenteRia.Model.Message;
+using ZenteRia.NewAccess.Constant;
 using ZenteRia.NewAccess.Model;
 using ZenteRia.NewAccess.Package.Send;
 using ZenteRia.NewAccess.RequestFactory;

@@ -1,13 +1,10 @@
 using SysaniaCommon;
 using NormeTec;
-using MidaNo.Message.MsgM;
 using MidaNo.Message.MsgModle;
 using MidaNo.Message.OutPut;
 using ZenteRia.Model.Message;
 using ZenteRia.Model.RequestFactory;
-using ZenteRia.NewAccess.CacheProduction;
 using ZenteRia.NewAccess.Constant;
-using ZenteRia.NewAccess.Factorys;
 using ZenteRia.NewAccess.Package.Business;
 using ZenteRia.NewAccess.Package.Send;
 using ZenteRia.NewAccess.RequestFactory;

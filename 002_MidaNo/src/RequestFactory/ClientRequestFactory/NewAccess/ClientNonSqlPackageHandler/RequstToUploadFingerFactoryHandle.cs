@@ -4,6 +4,9 @@ using System;
 
 namespace MidaNo.RequestFactory.ClientRequestFactory.NewAccess.ClientNonSqlPackageHandler
 {
+    // MidaNo.PackageType (enclosing namespace) would win over the using of ZenteRia.NewAccess.Constant
+    using PackageType = ZenteRia.NewAccess.Constant.PackageType;
+
     public class RequstToUploadFingerFactoryHandle: NonSqlRequestFactoryHandleBase
     {
         public RequstToUploadFingerFactoryHandle(PackageType type) : base(type)

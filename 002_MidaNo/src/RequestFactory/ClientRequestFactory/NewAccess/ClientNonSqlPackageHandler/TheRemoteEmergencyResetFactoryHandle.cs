@@ -3,6 +3,9 @@ using ZenteRia.NewAccess.RequestFactory;
 
 namespace MidaNo.RequestFactory.ClientRequestFactory.NewAccess.ClientNonSqlPackageHandler
 {
+    // MidaNo.PackageType (enclosing namespace) would win over the using of ZenteRia.NewAccess.Constant
+    using PackageType = ZenteRia.NewAccess.Constant.PackageType;
+
     public class TheRemoteEmergencyResetFactoryHandle: NonSqlRequestFactoryHandleBase
     {
         public TheRemoteEmergencyResetFactoryHandle(PackageType type) : base(type)

@@ -1,5 +1,4 @@
 using SysaniaCommon;
-using ZenteRia.Model.Factory.Tunnel;
 using ZenteRia.Model.Message;
 using ZenteRia.Model.RequestFactory;
 using ZenteRia.NewAccess.Constant;
@@ -7,6 +6,7 @@ using ZenteRia.NewAccess.Model;
 using ZenteRia.NewAccess.Package.Send;
 using ZenteRia.NewAccess.RequestFactory;
 using ZenteRia.NewAccess.Service;
+using MidaNo.Message;
 
 namespace MidaNo.RequestFactory.ClientRequestFactory.NewAccess.NewTimeGroup
 {

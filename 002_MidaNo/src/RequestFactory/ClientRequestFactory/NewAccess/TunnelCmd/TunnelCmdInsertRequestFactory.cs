@@ -5,6 +5,7 @@ using ZenteRia.NewAccess.Model;
 using ZenteRia.NewAccess.Package.Send;
 using ZenteRia.NewAccess.RequestFactory;
 using ZenteRia.NewAccess.Service;
+using MidaNo.Message;
 
 namespace MidaNo.RequestFactory.ClientRequestFactory.NewAccess.TunnelCmd
 {

@@ -1,5 +1,6 @@
 using ZenteRia.Model.Message;
 using ZenteRia.Model.RequestFactory;
+using MidaNo.Message;
 
 namespace MidaNo.RequestFactory.ClientRequestFactory.NewAccess.TunnelHoliday
 {

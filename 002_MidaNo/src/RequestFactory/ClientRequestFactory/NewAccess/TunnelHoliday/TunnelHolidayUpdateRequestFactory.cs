@@ -1,15 +1,12 @@
 using SysaniaCommon;
-using MidaNo.Message.InPut.NewAccess;
-using ZenteRia.Model.Factory.Tunnel;
 using ZenteRia.Model.Message;
 using ZenteRia.Model.RequestFactory;
 using ZenteRia.NewAccess.Constant;
-using ZenteRia.NewAccess.Factory.old;
 using ZenteRia.NewAccess.Model;
-using ZenteRia.NewAccess.Package.Exception;
 using ZenteRia.NewAccess.Package.Send;
 using ZenteRia.NewAccess.RequestFactory;
 using ZenteRia.NewAccess.Service;
+using MidaNo.Message;
 
 namespace MidaNo.RequestFactory.ClientRequestFactory.NewAccess.TunnelHoliday
 {

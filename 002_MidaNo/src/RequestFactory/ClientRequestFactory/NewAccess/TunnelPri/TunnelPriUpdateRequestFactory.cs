@@ -1,11 +1,11 @@
 using SysaniaCommon;
-using ZenteRia.Model.Factory.Tunnel;
 using ZenteRia.Model.Message;
 using ZenteRia.Model.RequestFactory;
 using ZenteRia.NewAccess.Constant;
 using ZenteRia.NewAccess.Model;
 using ZenteRia.NewAccess.RequestFactory;
 using ZenteRia.NewAccess.Service;
+using MidaNo.Message;
 
 namespace MidaNo.RequestFactory.ClientRequestFactory.NewAccess.TunnelPri
 {

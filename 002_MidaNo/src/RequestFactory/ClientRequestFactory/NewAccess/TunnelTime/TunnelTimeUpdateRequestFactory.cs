@@ -1,10 +1,10 @@
 using SysaniaCommon;
-using ZenteRia.Model.Factory.Tunnel;
 using ZenteRia.Model.Message;
 using ZenteRia.Model.RequestFactory;
 using ZenteRia.NewAccess.Constant;
 using ZenteRia.NewAccess.Package.Send;
 using ZenteRia.NewAccess.RequestFactory;
+using MidaNo.Message;
 
 namespace MidaNo.RequestFactory.ClientRequestFactory.NewAccess.TunnelTime
 {

@@ -1,0 +1,51 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Windows.Forms;
+using NormeTec;
+
+namespace ZenteRia
+{
+    /// <summary>
+    /// 导出有效文件: writes the newer controllers' privilege tables to a file (DataSet XML with
+    /// its schema), which ImportPriDataV2 reads back.
+    /// </summary>
+    public class ExporePriDataV2 : SimpleDialog
+    {
+        /// <summary>
+        /// The tables of the file, in the order they are written back.
+        /// </summary>
+        public static readonly string[] tables = { "N_TIMEGROUP", "TUNNEL_TIME", "TUNNEL_SCHEDULE", "TUNNEL_HOLIDAY", "TUNNEL_HOLIDAY_IDS", "TUNNEL_PRI", "TUNNEL_COMBO", "TUNNEL_PASSWORD" };
+
+        private Main handle;
+
+        public ExporePriDataV2(Main maidHandler) : base("导出有效文件")
+        {
+            handle = maidHandler;
+            addButtons("导出", (s, e) =>
+            {
+                SaveFileDialog dialog = new SaveFileDialog { Filter = "权限文件(*.xml)|*.xml" };
+                if (dialog.ShowDialog() != DialogResult.OK)
+                    return;
+                // Busy first: the queued inserts are written before the tables are read.
+                handle.doServerBusy(true);
+                export(dialog.FileName);
+                handle.doServerFree(true);
+                MessageBox.Show(this, "导出完成");
+                Close();
+            });
+        }
+
+        public static void export(string file)
+        {
+            DataSet ds = new DataSet("PriData");
+            foreach (string name in tables)
+            {
+                DataTable dt = DataBaseRequestHandleCenter.Instance.localRequestDataTable("select * from " + name);
+                dt.TableName = name;
+                ds.Tables.Add(dt);
+            }
+            ds.WriteXml(file, XmlWriteMode.WriteSchema);
+        }
+    }
+}

@@ -1,0 +1,91 @@
+namespace ZenteRia.NewAccess.Constant
+{
+    /// <summary>
+    /// Packet types (header byte 11) of the TCP access controllers, and the client command types
+    /// that InputNonSqlMessage carries. A reply is its request + THIRD (0x80); the server's ack of
+    /// a device packet is that packet's type + 0x80 (low byte). Client command types lie above
+    /// 0xFF so they never meet a header byte.
+    /// </summary>
+    public enum PackageType
+    {
+        TunnelCmd = 0x03,
+        ScheduleCmd = 0x04,
+        HolidayCmd = 0x05,
+        PriCmd = 0x06,
+        VeriyCmd = 0x07,
+        Set_UserPrivilege = 0x08,
+        PwdCmd = 0x09,
+        Set_ComboPrivilege = 0x0A,
+        What_Veriy_Pri = 0x0B,
+        GetEvent = 0x0C,
+        UpEvent = 0x0D,
+        KeepAlive = 0x0E,
+        QueryDevice = 0x0F,
+        RegisterCmd = 0x10,
+        SyncTimeCmd = 0x11,
+        What_LianDongUnLock = 0x12,
+        EmergencyOpenCmd = 0x13,
+        EmergencyShutCmd = 0x14,
+        RResetCmd = 0x15,
+        GetFinger = 0x16,
+        What_GetFinger = 0x18,
+        GetFingerPrintData = 0x1A,
+        RequestCenterValidation = 0x1B,
+        GetDevVersionAck = 0x1C,
+        UploadAlarm = 0x1D,
+        IMMEDIATELY_REPORT = 0x20,
+        VerifyPri = 0x21,
+        VerifyTime = 0x22,
+        UploadPri = 0x23,
+        ClockSync = 0x24,
+        ScheduleSync = 0x25,
+        HolidaySync = 0x26,
+        SyncPublicPassword = 0x27,
+        SyncCombo = 0x28,
+
+        THIRD = 0x80,
+        ACK_SyncTime = TunnelCmd + THIRD,
+        ACK_DeleteTime = ScheduleCmd + THIRD,
+        ACK_ClearAllTime = HolidayCmd + THIRD,
+        ACK_DeletePri = PriCmd + THIRD,
+        ACK_DeleteAllPri = VeriyCmd + THIRD,
+        ACK_DeleteID = Set_UserPrivilege + THIRD,
+        ACK_VerifyPri = What_Veriy_Pri + THIRD,
+        ACK_UploadEvent = GetEvent + THIRD,
+        ACK_GetEvent = UpEvent + THIRD,
+        ACK_QueryDevice = QueryDevice + THIRD,
+        ACK_Register = RegisterCmd + THIRD,
+        ACK_SyncTimeCmd = SyncTimeCmd + THIRD,
+        ACK_UnlockInstruction = What_LianDongUnLock + THIRD,
+        ACK_EmergencyOpen = EmergencyOpenCmd + THIRD,
+        ACK_EmergencyShut = EmergencyShutCmd + THIRD,
+        ACK_RReset = RResetCmd + THIRD,
+        UploadFingerprint = GetFinger + THIRD,
+        ACK_UploadFingerprint = What_GetFinger + THIRD,
+        ACK_DownloadFingerprint = GetFingerPrintData + THIRD,
+        ACK_UploadDevVersion = GetDevVersionAck + THIRD,
+
+        // the same packets under the names other callers use
+        UploadFingerPrint = UploadFingerprint,
+        RequestUploadFingerprintMessage = ACK_UploadFingerprint,
+        WithMurderedMessage = UploadAlarm,
+        RESPONSIVE_FOR_DOWNLOAD_PRIPACK = UploadFingerprint,
+        SETTING_INFO_PRIPACK = UploadPri,
+        ALARM_PKG = KeepAlive,
+
+        // client commands (InputNonSqlMessage.getPackageType())
+        ClientNonDBQueryRequest = 0x101,
+        INPUT_PACKAGE = 0x102,
+        ISSUED_FINGERPRINT_PACKAGE = 0x103,
+        UNLOCKING_PACKAGE = 0x104,
+        SendVerifyAccessPrivilegePackage = 0x105,
+        GetIOEventOpen = 0x106,
+        GetEventOpen = 0x107,
+        Private = 0x108,
+        Group = 0x109,
+        EMERGENCY_OPEN_PACKAGE = 0x10A,
+        EMERGENCY_CLOSE_PACKAGE = 0x10B,
+        EMERGENCY_RESET_PACKAGE = 0x10C,
+        MANUAL_PRI_SYNC_PACKAGE = 0x10D,
+    }
+}
