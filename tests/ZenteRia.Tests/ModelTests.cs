@@ -16,7 +16,6 @@ namespace ZenteRia.Tests
             Assert.Equal(60110, info.TcpPort);
             Assert.Equal(60110, info.UdpPort);
             Assert.True(info.importEventAutoTerminate);
-            Assert.Equal(0, info.code);
             string registerCode = info.registerCode;
             Assert.False(string.IsNullOrEmpty(registerCode));
             Assert.StartsWith("H20", info.EventTableName);

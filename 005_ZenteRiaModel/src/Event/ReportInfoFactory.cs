@@ -90,7 +90,8 @@ namespace ZenteRia.Model.Event
         public List<ReportEventInfo> generateOnOffLineEvent(DeviceBase device, bool online)
         {
             DEVICE_EVENT evt = newEvent();
-            return new List<ReportEventInfo> { create(device, evt, (int)(online ? GenerateEventType.OnLine : GenerateEventType.Offline), false) };
+            evt.EventType = (int)(online ? GenerateEventType.OnLine : GenerateEventType.Offline);
+            return new List<ReportEventInfo> { create(device, evt, evt.EventType, false) };
         }
         #endregion
 
