@@ -685,6 +685,8 @@ namespace NormeTec
             }
             if (File.Exists(DoNormeTec.TempFileName))
             {
+                // The live file is replaced only after its connection is closed.
+                DoNormeTec.Close();
                 File.Copy(DoNormeTec.TempFileName, DoNormeTec.FileName, true);
                 File.Delete(DoNormeTec.TempFileName);
             }

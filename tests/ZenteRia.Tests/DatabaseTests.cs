@@ -51,7 +51,6 @@ namespace ZenteRia.Tests
             Assert.True(Db.localRequestOk("delete from bm where ai=601"));
 
             Assert.True(DbManagement.Instance.ReStoreDatabase(file));
-            DataAccess.helper.Close();
             Assert.Equal(1, Db.localRequestDataTable("select ai from bm where ai=601").Rows.Count);
         }
     }

@@ -18,7 +18,7 @@ namespace ZenteRia.Tests
         /// Runs action while a timer on this thread closes each modal dialog it opens, message
         /// boxes included, and records their text.
         /// </summary>
-        private static T answering<T>(List<string> shown, Func<T> action)
+        internal static T answering<T>(List<string> shown, Func<T> action)
         {
             using (var timer = new Timer { Interval = 100 })
             {
@@ -35,48 +35,6 @@ namespace ZenteRia.Tests
                 timer.Start();
                 return action();
             }
-        }
-
-        [Fact]
-        public void OnAnEmptyDataFolderTheStartCreatesTheDatabaseAndStopsAtTheLicenceCheck()
-        {
-            // The program runs from a copy of this folder with an empty data folder, in a domain
-            // of its own so that its services go with it.
-            var folder = Path.Combine(Path.GetTempPath(), "zenteria-start");
-            if (Directory.Exists(folder))
-                Directory.Delete(folder, true);
-            var bin = AppDomain.CurrentDomain.BaseDirectory;
-            foreach (var file in Directory.GetFiles(bin, "*", SearchOption.AllDirectories).Where(f => !f.Contains(Path.DirectorySeparatorChar + "data" + Path.DirectorySeparatorChar + "sysaniaData") && !f.Contains(Path.DirectorySeparatorChar + "log" + Path.DirectorySeparatorChar)))
-            {
-                var target = Path.Combine(folder, file.Substring(bin.Length).TrimStart(Path.DirectorySeparatorChar));
-                Directory.CreateDirectory(Path.GetDirectoryName(target));
-                File.Copy(file, target);
-            }
-            var domain = AppDomain.CreateDomain("start", null, new AppDomainSetup { ApplicationBase = folder });
-            try
-            {
-                domain.DoCallBack(start);
-                Assert.True(File.Exists(Path.Combine(folder, "data", "sysaniaData.adf")));
-                Assert.Contains(((string[])domain.GetData("shown")).First(), new[] { "服务器未注册", "授权码错误" });
-                Assert.True((bool)domain.GetData("loading"));
-                Assert.Equal("服务器设置,更改授权码,查看日志,修复数据库,测试清理,事件上报映射,退出系统", domain.GetData("enabled"));
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
-            }
-        }
-
-        private static void start()
-        {
-            var shown = new List<string>();
-            var main = new Main();
-            answering(shown, () => { main.Show(); return true; });
-            var menu = (ContextMenuStrip)typeof(Main).GetField("contextMenuStrip1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
-            var domain = AppDomain.CurrentDomain;
-            domain.SetData("shown", shown.ToArray());
-            domain.SetData("loading", typeof(Main).GetField("loading", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main));
-            domain.SetData("enabled", string.Join(",", menu.Items.OfType<ToolStripMenuItem>().Where(i => i.Enabled).Select(i => i.Text)));
         }
 
         [Fact]
@@ -144,6 +102,57 @@ namespace ZenteRia.Tests
             var row = Db.localRequestDataTable("select ct, rc from ed where et=241").Rows[0];
             Assert.Equal("1", row["ct"].ToString());
             Assert.Equal("1", row["rc"].ToString());
+        }
+    }
+
+    /// <summary>
+    /// The whole program's start, last of all tests (DatabaseTestsFirst): the program shares the
+    /// machine's backup folder and shadow file with the test database.
+    /// </summary>
+    public class StartTests
+    {
+        [Fact]
+        public void OnAnEmptyDataFolderTheStartCreatesTheDatabaseAndStopsAtTheLicenceCheck()
+        {
+            // The program runs from a copy of this folder with an empty data folder, in a domain
+            // of its own so that its services go with it.
+            var folder = Path.Combine(Path.GetTempPath(), "zenteria-start");
+            foreach (var file in Directory.GetFiles(DbManagement.Instance.BackUpDir))
+                File.Delete(file);
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+            var bin = AppDomain.CurrentDomain.BaseDirectory;
+            foreach (var file in Directory.GetFiles(bin, "*", SearchOption.AllDirectories).Where(f => !f.Contains(Path.DirectorySeparatorChar + "data" + Path.DirectorySeparatorChar + "sysaniaData") && !f.Contains(Path.DirectorySeparatorChar + "log" + Path.DirectorySeparatorChar)))
+            {
+                var target = Path.Combine(folder, file.Substring(bin.Length).TrimStart(Path.DirectorySeparatorChar));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+            var domain = AppDomain.CreateDomain("start", null, new AppDomainSetup { ApplicationBase = folder });
+            try
+            {
+                domain.DoCallBack(start);
+                Assert.True(File.Exists(Path.Combine(folder, "data", "sysaniaData.adf")));
+                Assert.Contains(((string[])domain.GetData("shown")).First(), new[] { "服务器未注册", "授权码错误" });
+                Assert.True((bool)domain.GetData("loading"));
+                Assert.Equal("服务器设置,更改授权码,查看日志,修复数据库,测试清理,事件上报映射,退出系统", domain.GetData("enabled"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        private static void start()
+        {
+            var shown = new List<string>();
+            var main = new Main();
+            MainTests.answering(shown, () => { main.Show(); return true; });
+            var menu = (ContextMenuStrip)typeof(Main).GetField("contextMenuStrip1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
+            var domain = AppDomain.CurrentDomain;
+            domain.SetData("shown", shown.ToArray());
+            domain.SetData("loading", typeof(Main).GetField("loading", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main));
+            domain.SetData("enabled", string.Join(",", menu.Items.OfType<ToolStripMenuItem>().Where(i => i.Enabled).Select(i => i.Text)));
         }
     }
 }
