@@ -50,7 +50,17 @@ namespace ZenteRia.Tests
             Assert.True(DbManagement.Instance.BackupDataBase(file));
             Assert.True(Db.localRequestOk("delete from bm where ai=601"));
 
-            Assert.True(DbManagement.Instance.ReStoreDatabase(file));
+            // As Main.doServerBusy does before a restore: the queued writes stop and are flushed.
+            ApplicationInfo.RunApplication = false;
+            Db.doInsertDataBase();
+            try
+            {
+                Assert.True(DbManagement.Instance.ReStoreDatabase(file));
+            }
+            finally
+            {
+                ApplicationInfo.RunApplication = true;
+            }
             Assert.Equal(1, Db.localRequestDataTable("select ai from bm where ai=601").Rows.Count);
         }
     }
