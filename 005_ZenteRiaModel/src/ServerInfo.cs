@@ -114,7 +114,7 @@ namespace ZenteRia.Model
 
         public bool updateServerCodeVersion(string codeVersion)
         {
-            return update("CODEVERSION", codeVersion);
+            return DbManagement.Instance.updateServerCodeVersion(codeVersion);
         }
 
         public bool updaeCode(int value)

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Text;
+using SysaniaCommon.Text;
 
 namespace ZenteRia.NewAccess.Model
 {
@@ -19,8 +20,8 @@ namespace ZenteRia.NewAccess.Model
 
         public PriInfo(byte[] data)
         {
-            cardNo = RowValue.BigEndian(data, 1);
-            fingerCrc = RowValue.BigEndian(data, 5);
+            cardNo = BitConverterExtend.ToUInt32_ByNetworkBytes(data, 1);
+            fingerCrc = BitConverterExtend.ToUInt32_ByNetworkBytes(data, 5);
             name = Encoding.UTF8.GetString(data, 9, 11).TrimEnd('\0');
             password = Encoding.ASCII.GetString(data, 20, 4).TrimEnd('\0');
             expireDate = BitConverter.ToString(data, 24, 6).Replace("-", "");

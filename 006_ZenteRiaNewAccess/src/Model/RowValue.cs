@@ -26,9 +26,6 @@ namespace ZenteRia.NewAccess.Model
             return (byte)sum;
         }
 
-        public static uint BigEndian(byte[] data, int offset)
-            => (uint)data[offset] << 24 | (uint)data[offset + 1] << 16 | (uint)data[offset + 2] << 8 | data[offset + 3];
-
         public static void PutBigEndian(byte[] data, int offset, uint value)
         {
             data[offset] = (byte)(value >> 24);
