@@ -3,6 +3,7 @@ using System.Data;
 using System.IO;
 using System.Windows.Forms;
 using NormeTec;
+using SysaniaCommon;
 
 namespace ZenteRia
 {
@@ -29,14 +30,14 @@ namespace ZenteRia
                     return;
                 // Busy first: the queued inserts are written before the tables are read.
                 handle.doServerBusy(true);
-                export(dialog.FileName);
+                bool ok = export(dialog.FileName);
                 handle.doServerFree(true);
-                MessageBox.Show(this, "导出完成");
+                MessageBox.Show(this, ok ? "导出完成" : "导出失败");
                 Close();
             });
         }
 
-        public static void export(string file)
+        public static bool export(string file)
         {
             DataSet ds = new DataSet("PriData");
             foreach (string name in tables)
@@ -45,7 +46,16 @@ namespace ZenteRia
                 dt.TableName = name;
                 ds.Tables.Add(dt);
             }
-            ds.WriteXml(file, XmlWriteMode.WriteSchema);
+            try
+            {
+                ds.WriteXml(file, XmlWriteMode.WriteSchema);
+            }
+            catch (Exception e)
+            {
+                Logger.Error("导出失败：" + e.Message);
+                return false;
+            }
+            return true;
         }
     }
 }

@@ -4,6 +4,7 @@ using System.Data;
 using System.Linq;
 using System.Windows.Forms;
 using NormeTec;
+using SysaniaCommon;
 
 namespace ZenteRia
 {
@@ -38,7 +39,15 @@ namespace ZenteRia
         public static bool import(string file)
         {
             DataSet ds = new DataSet();
-            ds.ReadXml(file, XmlReadMode.ReadSchema);
+            try
+            {
+                ds.ReadXml(file, XmlReadMode.ReadSchema);
+            }
+            catch (Exception e)
+            {
+                Logger.Error("导入失败：" + e.Message);
+                return false;
+            }
             DataBaseRequestHandleCenter db = DataBaseRequestHandleCenter.Instance;
             bool result = true;
             foreach (string name in Enumerable.Reverse(ExporePriDataV2.tables))

@@ -66,10 +66,17 @@ namespace ZenteRia.Tests
             Assert.True(Db.localRequestOk("insert into access_tunnel(tunnel_id, di, tunnel_index) values(9001, 9001, 1)"));
             Assert.True(Db.localRequestOk("insert into tunnel_pri(pri_id, wi, tunnel_id, cardno) values(9001, 1, 9001, 12345)"));
             var file = Path.Combine(Path.GetTempPath(), "zenteria-pri.xml");
-            ExporePriDataV2.export(file);
+            Assert.True(ExporePriDataV2.export(file));
+            Assert.False(ExporePriDataV2.export(Path.Combine(file, "unwritable.xml")));
             Assert.True(Db.localRequestOk("delete from tunnel_pri where pri_id=9001"));
 
             Assert.True(ImportPriDataV2.import(file));
+            Assert.Equal("12345", Db.localRequestDataTable("select cardno from tunnel_pri where pri_id=9001").Rows[0][0].ToString());
+
+            // The wrong file: not read as privilege data, and the tables stay as they were.
+            var wrong = Path.Combine(Path.GetTempPath(), "garbage.xml");
+            File.WriteAllText(wrong, "not a privilege file");
+            Assert.False(ImportPriDataV2.import(wrong));
             Assert.Equal("12345", Db.localRequestDataTable("select cardno from tunnel_pri where pri_id=9001").Rows[0][0].ToString());
         }
 
