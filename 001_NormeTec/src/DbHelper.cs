@@ -309,9 +309,14 @@ namespace NormeTec {
             using (var cmd = connection.CreateCommand()) {
                 cmd.CommandText = procedureName;
                 cmd.CommandType = CommandType.StoredProcedure;
-                AssignParameters(cmd, parameters);
-
                 DeriveParameters(cmd);
+
+                if (parameters != null)
+                    foreach (var kvpair in parameters)
+                        if (cmd.Parameters.Contains(kvpair.Key))
+                            cmd.Parameters[kvpair.Key].Value = kvpair.Value;
+                        else
+                            cmd.Parameters.Add(kvpair.Key, kvpair.Value);
 
                 var da = new FbDataAdapter(cmd);
                 // Exceptions from Fill are not caught here and reach the caller.
