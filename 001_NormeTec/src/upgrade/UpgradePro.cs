@@ -149,12 +149,13 @@ namespace NormeTec.upgrade
                     lists.Add("ALTER TRIGGER DEL$TUNNEL_PRI INACTIVE;");
                     lists.Add("ALTER TRIGGER INS$TUNNEL_PRI INACTIVE;");
                 }
+                bool tunnelPriNarrow = dataTable != null && dataTable.Rows.Count > 0;
                 //查询外键
                 dataTable = DoNormeTec.SendWithReceipt(@"SELECT r.RDB$CONSTRAINT_NAME AS CONSTRAINTNAME, r.RDB$RELATION_NAME AS TABLENAME, r.RDB$CONSTRAINT_TYPE AS CONSTRAINTTYPE, r.RDB$INDEX_NAME FROM RDB$RELATION_CONSTRAINTS r where r.RDB$RELATION_NAME = 'TUNNEL_PRI' and r.RDB$CONSTRAINT_TYPE = 'FOREIGN KEY' and r.RDB$INDEX_NAME in(SELECT b.RDB$INDEX_NAME FROM RDB$INDEX_SEGMENTS b where b.RDB$FIELD_NAME = 'TUNNEL_ID');", null);
                 // Foreign keys on TUNNEL_ID are found through their index segments and dropped
                 // first, because Firebird will not change the type of a column that a key still
                 // uses.
-                if (dataTable != null && dataTable.Rows.Count > 0)
+                if (tunnelPriNarrow && dataTable != null && dataTable.Rows.Count > 0)
                 {
                     foreach (DataRow dr in dataTable.Rows)
                     {
@@ -181,11 +182,13 @@ namespace NormeTec.upgrade
 
                 #region T_TUNNEL_REQUEST TUNNEL_ID uk
                 //查询是否存在T_TUNNEL_REQUEST TUNNEL_ID
+                DataTable requestNarrowTable = DoNormeTec.SendWithReceipt(@"SELECT 1 FROM RDB$RELATION_FIELDS r where RDB$RELATION_NAME = 'T_TUNNEL_REQUEST' and RDB$FIELD_NAME = 'TUNNEL_ID' and RDB$FIELD_SOURCE='BYTE32';", null);
+                bool requestNarrow = requestNarrowTable != null && requestNarrowTable.Rows.Count > 0;
                 //查询约束
                 dataTable = DoNormeTec.SendWithReceipt(@"SELECT RDB$CONSTRAINT_NAME AS CONSTRAINTNAME, RDB$CONSTRAINT_TYPE AS CONSTRAINTTYPE, RDB$RELATION_NAME AS TABLENAME FROM RDB$RELATION_CONSTRAINTS r where r.RDB$RELATION_NAME = 'T_TUNNEL_REQUEST' and r.RDB$CONSTRAINT_TYPE = 'UNIQUE' and r.RDB$INDEX_NAME in( SELECT b.RDB$INDEX_NAME FROM RDB$INDEX_SEGMENTS b where b.RDB$FIELD_NAME = 'TUNNEL_ID');", null);
                 // The unique key over TUNNEL_ID has to go before the column is widened. It is
                 // rebuilt afterwards at the pair (TUNNEL_ID, REQUEST_TYPE).
-                if (dataTable != null && dataTable.Rows.Count > 0)
+                if (requestNarrow && dataTable != null && dataTable.Rows.Count > 0)
                 {
                     foreach (DataRow dr in dataTable.Rows)
                     {
