@@ -332,6 +332,7 @@ namespace MidaNo.Package
                         generateEvent(GenerateEventType.JLMTimeGroupSendFaild, -1);
                     }
                 }
+                handleRequest();
             }
         }
         private void readingBackAccessPri(List<CARD_INFO_V4> cardList)
