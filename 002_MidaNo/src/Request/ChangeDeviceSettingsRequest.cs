@@ -76,6 +76,7 @@ namespace MidaNo.Request
                 }
                 else
                 {
+                    temp.AutoPAddr = 0;
                     temp.MyPAddr = dbConfiguration.MyPAddr;
                     temp.SubNetMask = dbConfiguration.SubNetMask;
                     temp.GatePAddr = dbConfiguration.GatePAddr;

@@ -46,6 +46,7 @@ namespace MidaNo.Request
                 }
                 else
                 {
+                    macInfo.AutoPAddr = 0;
                     macInfo.MyPAddr = newMacInfo.MyPAddr;
                     macInfo.SubNetMask = newMacInfo.SubNetMask;
                     macInfo.GatePAddr = newMacInfo.GatePAddr;
