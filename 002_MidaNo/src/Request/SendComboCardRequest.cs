@@ -57,7 +57,7 @@ namespace MidaNo.Request
                         case 2: getIcId(wi); break;
                         // Type 10 sets the finger id only when this person has a template stored.
                         // The card id is looked up either way.
-                        case 10: if (hasFingerData((int)combo.id)) { combo.fingerId = combo.id; }
+                        case 10: if (hasFingerData(wi)) { combo.fingerId = combo.id; }
                             getIcId(wi);
                             break;
                     }
