@@ -100,9 +100,9 @@ namespace MidaNo.Request
             bool ret = false;
             int start = int.Parse(row[string.Format("start{0}", i)].ToString());
             int end = int.Parse(row[string.Format("end{0}", i)].ToString());
-            // Requires start above 0, start before end and end at most 2359, so a 00:00 start is
-            // treated as invalid.
-            if (start < end && start > 0 && end <= 2359)
+            // Requires start at or above 0, start before end and end at most 2359, so a 00:00 start
+            // is accepted.
+            if (start < end && start >= 0 && end <= 2359)
             {
                 time = getTime(start, end);
                 ret = true;
