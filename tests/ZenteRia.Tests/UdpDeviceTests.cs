@@ -180,9 +180,12 @@ namespace ZenteRia.Tests
             {
                 dev.Register();
                 var device = server.Devices.getCurrentDevice(dev.Ident);
+                // Group 1's second slot starts at midnight: 00:00 to 08:00.
+                Assert.True(DataBaseRequestHandleCenter.Instance.localRequestOk("update timegroup set start2=0, end2=800 where ti=1"));
                 dev.Send(ImportDll.MakePackage(PlayedDevice.Pt("DF_CARD_CLOCK"), 1, dev.Ident));
                 var groups = dev.Receive();
                 Assert.Equal(16, groups[ImportDll.HeaderLength]);
+                Assert.Equal(new byte[] { 0, 0, 8, 0 }, groups.Skip(ImportDll.HeaderLength + 1 + 2 + 4).Take(4).ToArray());
                 Assert.IsType<DownLoadTimeGroupRequest>(device.currentRequest);
 
                 groups[0] = PlayedDevice.Pt("DF_TIMEPRIVILEGEGROUP");

@@ -48,9 +48,9 @@ namespace MidaNo.Request
             bool ValidTime = false;
             int start = int.Parse(row["start" + i].ToString());
             int end = int.Parse(row["end" + i].ToString());
-            // A slot is valid only if 0 < start < end <= 2359; otherwise it becomes the 255
+            // A slot is valid only if 0 <= start < end <= 2359; otherwise it becomes the 255
             // invalid marker.
-            if (start < end && start > 0 && end <= 2359)
+            if (start < end && start >= 0 && end <= 2359)
             {
                 time = getTime(start, end);
                 ValidTime = true;
