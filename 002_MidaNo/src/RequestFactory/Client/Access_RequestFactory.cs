@@ -97,9 +97,10 @@ namespace MidaNo.RequestFactory.Client
                 {
                     foreach (DataRow dr in tbNGroup.Rows)
                     {
-                        // A gid that is null or above 255 throws here, on a pool thread, and the
-                        // remaining requests are not queued.
-                        byte gid = byte.Parse(dr["gid"].ToString());
+                        // A gid that is null, empty or above 255 is skipped.
+                        byte gid;
+                        if (!byte.TryParse(dr["gid"].ToString(), out gid))
+                            continue;
                         dev.addRequest(new SendNGroupRequest(dev, gid)); 
                     }
                 } 
