@@ -23,11 +23,16 @@ namespace MidaNo.RequestFactory.ClientRequestFactory.NewAccess.ClientNonSqlPacka
         public int tunnelIndex = 0 ;
 
         /// <summary>
-        /// Only devSid and devDid are read. tunnelID and tunnelIndex keep their default of 0.
+        /// Only tunnelID, devSid and devDid are read. tunnelIndex keeps its default of 0.
         /// </summary>
         public NewAccessDevSyncVersionFactory(ZenteRia.Model.Message.InputNonSqlMessage message)
             : base(message)
         {
+            if (message.Parms.ContainsKey("tunnelID"))
+            {
+                int.TryParse(message.Parms["tunnelID"].ToString(), out tunnelID);
+            }
+
             if (message.Parms.ContainsKey("devSid"))
             {
                 this.devSid = message.Parms["devSid"].ToString();
