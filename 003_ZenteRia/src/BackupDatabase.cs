@@ -61,9 +61,13 @@ namespace ZenteRia
 
                 }
                     
+                if (isDoingBack) {
+                    MessageBox.Show("备份中,请稍等...");
+                    return ;
+                }
                 richTextBox1.Clear();
+                isDoingBack = true ;
                 (new Thread(() =>{
-                        isDoingBack = true ;
                         addString("正在停止对控制器及客户端的服务请求...") ;
                         // Controller and client requests are paused before the backup and resumed
                         // after it, whether it succeeded or failed.
