@@ -521,6 +521,8 @@ namespace ZenteRia
             if (form.bSuccess && needShowRegisterItem)
             {
                 startLoad();
+                if (!loading)
+                    refreshItem(true);
             }
         }
 
