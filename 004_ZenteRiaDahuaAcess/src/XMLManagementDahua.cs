@@ -261,9 +261,9 @@ namespace ZenteRia.DahuaAcess
             string doorIp = "";
             string result = "1";
             string tunnel = DahuaUtil.getDahuaDoorNo(DoorNo);
-            ulong deviceId = Convert.ToUInt64(DahuaUtil.getDahuaDeviceId(DoorNo), 16);
+            ulong deviceId;
 
-            if (!string.IsNullOrWhiteSpace(tunnel))
+            if (!string.IsNullOrWhiteSpace(tunnel) && ulong.TryParse(DahuaUtil.getDahuaDeviceId(DoorNo), System.Globalization.NumberStyles.HexNumber, null, out deviceId))
             {
                 DataTable deviceTable = DataBaseRequestHandleCenter.Instance.localRequestDataTable(
                     string.Format(@"select *  from device   where did='{0}'", deviceId), null);
@@ -494,18 +494,18 @@ namespace ZenteRia.DahuaAcess
             string doorIp = "";
             string tunnel = DahuaUtil.getDahuaDoorNo(DoorNo);
             string result = "1";
-            string dahuaDeviceId = DahuaUtil.getDahuaDeviceId(DoorNo);
+            ulong deviceId;
 
-            if (!string.IsNullOrWhiteSpace(tunnel) && !string.IsNullOrWhiteSpace(dahuaDeviceId))
+            if (!string.IsNullOrWhiteSpace(tunnel) && ulong.TryParse(DahuaUtil.getDahuaDeviceId(DoorNo), System.Globalization.NumberStyles.HexNumber, null, out deviceId))
             {
                 DataTable deviceTable = DataBaseRequestHandleCenter.Instance.localRequestDataTable(
-                    string.Format(@"select * from device   where did='{0}'", Convert.ToUInt64(dahuaDeviceId, 16)), null);
+                    string.Format(@"select * from device   where did='{0}'", deviceId), null);
                 if (deviceTable != null && deviceTable.Rows.Count > 0)
                 {
                     if ("2".Equals(deviceTable.Rows[0]["DT"].ToString()))
                     {
                         int remoteCmd = newAccessTunnelToRemoteCmd2(tunnel, cmdNo);
-                        string mappingSql = tunnelIdMappingSql(Convert.ToUInt64(dahuaDeviceId, 16).ToString(), Convert.ToInt32(tunnel));
+                        string mappingSql = tunnelIdMappingSql(deviceId.ToString(), Convert.ToInt32(tunnel));
                         if (remoteCmd != 0 && !string.IsNullOrWhiteSpace(mappingSql))
                         {
                             DataTable tunnelTable = DataBaseRequestHandleCenter.Instance.localRequestDataTable(mappingSql, null);

@@ -207,6 +207,8 @@ namespace ZenteRia.Tests
                 Assert.Equal("0", platform.Ask("OPENDOOR", "<DoorNo>" + did.ToString("X") + "_1</DoorNo>")["Result"].InnerText);
                 // door 6 has no tunnel of a newer controller
                 Assert.Equal("1", platform.Ask("OPENDOOR", "<DoorNo>" + did.ToString("X") + "_6</DoorNo>")["Result"].InnerText);
+                // a device id that is not hexadecimal is refused too
+                Assert.Equal("1", platform.Ask("OPENDOOR", "<DoorNo>DOOR_1</DoorNo>")["Result"].InnerText);
             }
             var rows = db.localRequestDataTable("select * from tunnel_cmd where di=@di", P("di", di));
             Assert.Equal(1, rows.Rows.Count);
