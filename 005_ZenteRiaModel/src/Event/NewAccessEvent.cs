@@ -344,7 +344,7 @@ namespace ZenteRia.Model.Event
         /// 锁闭
         /// </summary>
         [Description("锁闭")]
-        single_belock = 45351,
+        single_belock = 39,
         /// <summary>
         /// 取消闭锁
         /// </summary>
