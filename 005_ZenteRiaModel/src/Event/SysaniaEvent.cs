@@ -25,6 +25,8 @@ namespace ZenteRia.Model.Event
         /// </summary>
         public static Dictionary<int, EventDefineInfo> eventDefineInfoDic = new Dictionary<int, EventDefineInfo>();
 
+        private static readonly object eventDefineInfoLock = new object();
+
 
         public string eventName { get; set; }
 
@@ -66,7 +68,7 @@ namespace ZenteRia.Model.Event
             // Checked again inside the lock so two threads cannot both load the table.
             if (eventDefineInfoDic.Count < 1)
             {
-                lock (eventDefineInfoDic)
+                lock (eventDefineInfoLock)
                 {
                     if (eventDefineInfoDic.Count < 1)
                     {
@@ -75,14 +77,16 @@ namespace ZenteRia.Model.Event
                         // again.
                         if (dataTable.Rows.Count > 0)
                         {
+                            var loadedDic = new Dictionary<int, EventDefineInfo>();
                             foreach (System.Data.DataRow dr in dataTable.Rows)
                             {
                                 EventDefineInfo eventDefineInfo = new EventDefineInfo();
                                 eventDefineInfo.fillData(dr);
-                                // A duplicate et in ED makes Add throw and leaves the cache part
-                                // filled.
-                                eventDefineInfoDic.Add(eventDefineInfo.et, eventDefineInfo);
+                                // A duplicate et in ED makes Add throw and leaves the cache
+                                // empty.
+                                loadedDic.Add(eventDefineInfo.et, eventDefineInfo);
                             }
+                            eventDefineInfoDic = loadedDic;
                         }
                     }
 
