@@ -187,6 +187,10 @@ namespace ZenteRia.Tests
                 string reply = client.ReadUntil("<RequestType>请求查询</RequestType>");
                 Assert.Contains("<DataSet>", reply);
                 Assert.Contains("<UNM>admin</UNM>", reply);
+
+                // markup characters in a value stay text
+                client.Send("请求查询", "select 'A&B' as X from rdb$database");
+                Assert.Contains("<X>A&amp;B</X>", client.ReadUntil("<RequestType>请求查询</RequestType>"));
             }
         }
 

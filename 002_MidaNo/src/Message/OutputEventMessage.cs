@@ -49,8 +49,8 @@ namespace MidaNo.Message
         }
 
         /// <summary>
-        /// Each event becomes one record on a single line ended by a newline; values are written
-        /// unescaped, so a name or detail holding markup characters becomes part of the output.
+        /// Each event becomes one record on a single line ended by a newline; the name and detail
+        /// are escaped, so markup characters in them stay text.
         /// </summary>
         protected string parseEventInfo(List<ReportEventInfo> eventList)
         {
@@ -63,8 +63,8 @@ namespace MidaNo.Message
                 data.Append(string.Format("<di>{0}</di>", Event.device.di));
                 data.Append(string.Format("<etm>{0}</etm>", Event.evt.EventTime));
                 data.Append(string.Format("<et>{0}</et>", Event.evtType));
-                data.Append(string.Format("<ed>{0}</ed>", Event.sysaniaEvent.eventName));
-                data.Append(string.Format("<ee>{0}</ee>", Event.sysaniaEvent.eventDeatil));
+                data.Append(string.Format("<ed>{0}</ed>", System.Security.SecurityElement.Escape(Event.sysaniaEvent.eventName)));
+                data.Append(string.Format("<ee>{0}</ee>", System.Security.SecurityElement.Escape(Event.sysaniaEvent.eventDeatil)));
                 // The level is sent as its integer value, not its name, so renumbering EventLevel
                 // changes what clients receive.
                 data.Append(string.Format("<ek>{0}</ek>", (int)Event.sysaniaEvent.level));

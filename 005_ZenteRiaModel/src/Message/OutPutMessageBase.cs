@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Linq;
+using System.Security;
 using System.Text;
 using SysaniaCommon;
 
@@ -54,11 +55,11 @@ namespace ZenteRia.Model.Message
                     {
                         // Binary columns are uuencoded so the bytes can travel inside the text
                         // message.
-                        stringBuilder.Append(string.Format("<{0}>{1}</{0}>", dc.ColumnName, EncodeAndDecode.uuencode((byte[])dr[dc])));
+                        stringBuilder.Append(string.Format("<{0}>{1}</{0}>", dc.ColumnName, SecurityElement.Escape(EncodeAndDecode.uuencode((byte[])dr[dc]))));
                     }
                     else
                     {
-                        stringBuilder.Append(string.Format("<{0}>{1}</{0}>", dc.ColumnName, dr[dc]));
+                        stringBuilder.Append(string.Format("<{0}>{1}</{0}>", dc.ColumnName, SecurityElement.Escape(Convert.ToString(dr[dc]))));
                     }
                 }
                 stringBuilder.Append(this.RecordNameEnd + Environment.NewLine);
