@@ -20,6 +20,8 @@ namespace ZenteRia.NewAccess.Package.Send
             : base(srcTunneId, emt)
         {
             //已经不需要 状态信息
+            this.devSid = devSid;
+            this.tunnelIndex = tunnelIndex;
         }
         public SendVeriyPriPackage(InputNonSqlMessage message, long emt)
             : base(int.Parse(((Dictionary<string, object>)message.Parms)["tunnelID"].ToString()), emt)
