@@ -64,7 +64,7 @@ namespace ZenteRia.NewAccess.PackageHandler
                             if(next!=null&&next is SendRequestGetFinger)//是请求发送指纹
                             {
                                 // The next request belongs to another business, so the sync is
-                                // treated as done. It returns without posting a message.
+                                // treated as done. It posts the completion message and returns.
                                 if(((SendRequestGetFinger)next).mapToBus!=PackageMapBusEnum.SyncDevFGCmd)
                                 {
                                     model.businessType = 1999;
@@ -72,6 +72,7 @@ namespace ZenteRia.NewAccess.PackageHandler
                                     // that the sync is complete.
                                     model.CurrentValue = 1000000;
                                     model.msg = $"同步设备指纹信息已完成，发送非同步指纹业务包";
+                                    postMessageToClient(package, model);
                                     return;
                                 }
                             }
