@@ -264,6 +264,16 @@ namespace ZenteRia.Tests
             Assert.Equal(new byte[] { 1, 0, 0, 0, 0 }, ack.body);
             Assert.Equal("2", Convert.ToString(NewAccessServer.Scalar(
                 "select count(*) from TUNNEL_PRI p join EMPLOYEE e on e.WI=p.WI where p.TUNNEL_ID=@p0 and p.CARDNO in (28673, 28674) and e.CARDID=p.CARDNO", server.TunnelId)));
+
+            // The same card and finger uploaded again match their holder: no exception row.
+            string exceptions = "select count(*) from " + ServerInfo.Instance.ExceptionTableName;
+            byte[] withFinger = new PriInfo { cardNo = 0x7003, fingerCrc = 0x55, name = "F", password = "1234" }.ToBytes();
+            server.Controller.Send(PackageType.UploadPri, NewAccessServer.Door, withFinger);
+            server.Controller.Expect(PackageType.UploadPri + 0x80);
+            object before = NewAccessServer.Scalar(exceptions);
+            server.Controller.Send(PackageType.UploadPri, NewAccessServer.Door, withFinger);
+            server.Controller.Expect(PackageType.UploadPri + 0x80);
+            Assert.Equal(before, NewAccessServer.Scalar(exceptions));
         }
 
         [Fact]

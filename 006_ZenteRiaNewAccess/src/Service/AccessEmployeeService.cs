@@ -130,8 +130,8 @@ namespace ZenteRia.NewAccess.Service
             {
                 var employee = cardDic[priInfo.cardNo];
                 // A finger is attached only if the employee has none yet (fingerId < 1). If the
-                // employee already has a finger and the device sends one, an exception row is
-                // logged, even when both fingers are the same.
+                // employee already has a finger and the device sends a different one, an exception
+                // row is logged.
                 if (priInfo.fingerCrc > 0 && !fingerDic.ContainsKey(priInfo.fingerCrc) && employee.fingerId < 1)
                 {
                     employee.fingerId = priInfo.fingerCrc;
@@ -141,7 +141,7 @@ namespace ZenteRia.NewAccess.Service
                     priInfo.wi = employee.wi; 
                     updateDeviceEmployee(priInfo);
                 }
-                else if(employee.fingerId > 0 && priInfo.fingerCrc > 0)
+                else if(employee.fingerId > 0 && priInfo.fingerCrc > 0 && employee.fingerId != priInfo.fingerCrc)
                 {
                     addExceptionRecord(employee, priInfo ,deviceId, devName);
                 }
