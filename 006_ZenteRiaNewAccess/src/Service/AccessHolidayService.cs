@@ -62,9 +62,8 @@ namespace ZenteRia.NewAccess.Service
                 // happening in between.
                 return getMaxId();
             }
-            // On failure this returns 1, and AddHolidayWithItem would then attach its items to
-            // holiday id 1.
-            return 1;
+            // On failure this returns -1, and AddHolidayWithItem then writes no items.
+            return -1;
         }
         
         /// <summary>
@@ -90,6 +89,10 @@ namespace ZenteRia.NewAccess.Service
         public bool AddHolidayWithItem(HolidayInfo info, Dictionary<byte, TunnelTimeGroup> dic)
         {
             var holidayId = AddHoliday(info);
+            if (holidayId < 0)
+            {
+                return false;
+            }
             var sqlList = new List<string>();
             foreach (HolidayItem i in info.itemsList)
             {
