@@ -22,14 +22,14 @@ namespace ZenteRia.NewAccess.Service
         public static readonly AccessScheduleService Instance = new AccessScheduleService();
         
         /// <summary>
-        /// Replaces the tunnel's schedules: existing rows are deleted before the new ones are
-        /// built, so a failed batch leaves the tunnel with none.
+        /// Replaces the tunnel's schedules: existing rows are deleted in the same batch as the
+        /// new inserts, so a failed batch leaves the existing schedules in place.
         /// </summary>
         public bool addScheduleS(int tunnelId, List<ScheduleInfo> list)
         {
            
-            deleteAllByTuunnelId(tunnelId);
             List<string> sqlList = new List<string>();
+            sqlList.Add(string.Format("delete from TUNNEL_SCHEDULE where TUNNEL_ID={0} ", tunnelId));
 
             // The time-group map is keyed by the device-side index byte held in dt1..dt7, which is
             // translated to database ids in t1..t7.
