@@ -4,8 +4,7 @@ namespace ZenteRia.NewAccess.Struct
 {
     /// <summary>
     /// Pack = 1 with sequential layout makes the marshalled size the sum of its fields, with no
-    /// padding between uint and ulong. ByValTStr on a byte array does not match its element type
-    /// and can fail when marshalled.
+    /// padding between uint and ulong.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct NewEvent
@@ -21,7 +20,7 @@ namespace ZenteRia.NewAccess.Struct
         /// <summary>
         /// 事件时间
         /// </summary>
-        [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 6)]
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 6)]
         public byte[] eventTime;
         /// <summary>
         /// 触发事件
