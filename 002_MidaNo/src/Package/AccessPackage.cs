@@ -4,405 +4,308 @@ using MidaNo.Request;
 using MidaNo.RequestFactory.PackageRequestFactory;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.InteropServices;
+using System.Data;
+
+///门禁包的基类
 
 namespace MidaNo.Package
 {
-    public  class ComboSepcialPackage :AccessPackage 
+    public abstract class AccessPackage : PackageBase
     {
-        public ComboSepcialPackage(byte[] buffer) : base(buffer) { }
-        protected override void handlePackage()
+        public AccessPackage(byte[] buffer) : base(buffer) { }
+
+        protected void handleRequest()
         {
-            ACCESSSEPCIAL card = new ACCESSSEPCIAL();
-            if (getNCard(ref card) > 0)
+            FourGAccessDevice device = currentDevice as FourGAccessDevice;
+            if (device != null)
             {
-                SendSepcialReques request = currentDevice.getCurrentRequest(false) as SendSepcialReques;
-                if (request != null)
-                {
-                    generateSepcailEvent(request.doUpdate(card));
-                }
-                handleRequest();
-            }
-        }
-        protected virtual void generateSepcailEvent(bool success)
-        {
-            if (success)
-            {
-                generateEvent(GenerateEventType.ComboSepcialSuccess, -1);
+                sendBackLength = device.handleFourGRequest(buffer);
             }
             else
             {
-                generateEvent(GenerateEventType.ComboSepcialFaild, -1);
-            }
-        }
-        protected virtual int getNCard(ref ACCESSSEPCIAL card)
-        {
-            return ImportDll.GetSepcailOp(buffer, 7, ref card);
-        }
-    }
-    public class NGroupPackage :AccessPackage 
-    {
-        public NGroupPackage(byte[] buffer) : base(buffer) { }
-        protected override void handlePackage()
-        {
-            NGROUP card = new NGROUP();
-            if (getNCard(ref card) > 0)
-            {
-                SendNGroupRequest request = currentDevice.getCurrentRequest(false) as SendNGroupRequest;
+                ControllerRequestBase request = currentDevice.getRequest();
                 if (request != null)
                 {
-                    if (request.doUpdate(card))
-                    {
-                        generateEvent(GenerateEventType.NGroupSuccess, -1);
-                    }
-                    else
-                    {
-                        generateEvent(GenerateEventType.NGroupFaild, -1);
-                    }
+                    Logger.Debug(string.Format("{0}:---处理请求：{1}", currentDevice.deviceName, request));
+                    sendBackLength = request.SendRequest(buffer);
                 }
-                handleRequest();
             }
         }
-        protected int getNCard(ref NGROUP card)
+        protected AccessDevice accessDevice
         {
-            return ImportDll.GetNGroup(buffer, ref card);
+            get
+            {
+                return currentDevice as AccessDevice;
+            }
         }
     }
-    public class ComboCardPackage :AccessPackage 
+
+    public class AccessPriPackage:AccessPackage
     {
-        public ComboCardPackage(byte[] buffer) : base(buffer) { }
+        public AccessPriPackage(byte[] buffer) : base(buffer) { }
         protected override void handlePackage()
         {
-            Combo_Info card = new Combo_Info();
-            if (getNCard(ref card) > 0)
+            List<CARD_INFO_V4> cardList = new List<CARD_INFO_V4>();
+            if (getCards(cardList) > 0)
             {
-                SendComboCardRequest request = currentDevice.getCurrentRequest(false) as SendComboCardRequest;
+                AccessPriRequest request = currentDevice.getCurrentRequest(false) as AccessPriRequest;
                 if (request != null)
                 {
-                    if (request.doUpdate(card))
+                    bool ret = false;
+                    CARD_INFO_V4 temp=new CARD_INFO_V4();
+                    foreach (CARD_INFO_V4 card in cardList)
                     {
-                        generateEvent(GenerateEventType.ComboSendSuccess, -1, request.combo.id);
-                    }
-                    else
-                    {
-                        generateEvent(GenerateEventType.ComboSendFaild, -1, request.combo.id);
-                    }
-                }
-                handleRequest();
-            }
-        }
-        protected int getNCard(ref Combo_Info card)
-        {
-            return ImportDll.GetComboInfo(buffer, ref card);
-        }
-    }
-    public class Access_GroupPackage : AccessPackage 
-    {
-        public Access_GroupPackage(byte[] buffer) : base(buffer) { }
-        protected override void handlePackage()
-        {
-            COMBO_GROUP card = new COMBO_GROUP();
-            if (getNCard(ref card) > 0)
-            {
-                SendAccessGroupRequest request = currentDevice.getCurrentRequest(false) as SendAccessGroupRequest;
-                if (request != null)
-                {
-                    if (request.doUpdate(card))
-                    {
-                        generateEvent(GenerateEventType.AccessGroupSuccess, -1);
-                    }
-                    else
-                    {
-                        generateEvent(GenerateEventType.AccessGroupFaild, -1);
-                    }
-                }
-                handleRequest();
-            }
-        }
-        protected int getNCard(ref COMBO_GROUP card)
-        {
-            return ImportDll.GetComboGroup(buffer, ref card);
-        }
-    }
-    public class PasswordSettingPackage : PasswordPackage
-    {
-        public PasswordSettingPackage(byte[] buffer) : base(buffer) { }
-        private string getPassword(int i)
-        {
-            IntPtr ptr2 = ImportDll.GetPassword(buffer, i);
-            return Marshal.PtrToStringAnsi(ptr2);
-        }
-        protected List<string> getNewPsw()
-        {
-            List<string> passwordList = new List<string>();
-            for (int i = 0; i < 10; i++)
-            {
-                passwordList.Add(getPassword(i));
-            }
-            return passwordList;
-        }
-        protected override void handlePackage()
-        {
-            int passwordType = ImportDll.GetPasswordType(buffer);
-            if (passwordType > 0)
-            {
-                List<string> passwordList = getNewPsw();
-                if (passwordList.Count == 10)
-                {
-                    UpdatePasswordRequest request = currentDevice.getCurrentRequest(false) as UpdatePasswordRequest;
-                    if ((request != null))
-                    {
-                        if (request.doUpdatePassword(passwordList, (TunnelType)passwordType))
+                        temp = card;
+                        ret = request.handleAccessPRi(card);
+                        if (!ret)
                         {
-                            switch ((TunnelType)passwordType)
+                            break;
+                        }
+                    }
+                    if (ret)
+                    {
+                        generateEvent(GenerateEventType.AccessPriOK, -1,temp.CardNum);
+                    }
+                    else
+                    {
+                        generateEvent(GenerateEventType.AccessPriFaild, -1,temp.CardNum);
+                    }
+                    handleRequest();
+                }
+                else
+                {
+                    readingBackAccessPri(cardList);
+                }
+            }
+        }
+        private void readingBackAccessPri(List<CARD_INFO_V4> cardList) {
+            foreach (CARD_INFO_V4 card in cardList) {
+                if (card.Deleted == 0) {
+                    card.setDelete();
+                    localDataBase.localRequestOk(
+                       card.TempinfoToInsertIntoDatabase(currentDevice.di), null);
+                }
+            }
+        }
+        protected int getCards(List<CARD_INFO_V4> cards)
+        {
+            int cardSize = Marshal.SizeOf(typeof(CARD_INFO_V4));
+            int ret = 0;
+            IntPtr ptrCard = Marshal.AllocHGlobal(cardSize * 88);
+            cards.Clear();
+            ret = ImportDll.GetCards_V4(buffer, this.packageOldLength, ptrCard);
+            for (int i = 0; i < ret; i++)
+            {
+                CARD_INFO_V4 temp = (CARD_INFO_V4)Marshal.PtrToStructure(new IntPtr(ptrCard.ToInt64() + i * cardSize), typeof(CARD_INFO_V4));
+                cards.Add(temp);
+            }
+            Marshal.FreeHGlobal(ptrCard);
+            return ret;
+        }
+    }
+
+    /// <summary>
+    /// 指纹联机包
+    /// </summary>
+    public class FingerLinkPackage : AccessPackage
+    {
+        public FingerLinkPackage(byte[] buffer) : base(buffer) { }
+        protected override void handlePackage()
+        {
+            handleFingerRequest();
+        }
+        protected void handleFingerRequest()
+        {
+            int fingerTunnel = ImportDll.GetFingerControl(buffer);
+            if (accessDevice.getDoorNum(fingerTunnel + 5) != 0)
+            {
+                FingerRequest request = accessDevice.getFingerRequest(fingerTunnel);
+                if (request != null)
+                {
+                    sendBackLength = request.SendRequest(buffer);
+                }
+            }
+        }
+    }
+
+    public abstract class FingerPackage : AccessPackage
+    {
+        public FingerPackage(byte[] buffer) : base(buffer) { }
+        protected FINGER_DATA getFingerData()
+        {
+            IntPtr ptrFinger = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(FINGER_DATA)));
+            ImportDll.GetFingerData(buffer, ptrFinger);
+            FINGER_DATA toRet = (FINGER_DATA)Marshal.PtrToStructure(ptrFinger, typeof(FINGER_DATA));
+            Marshal.FreeHGlobal(ptrFinger);
+            return toRet;
+        }
+    }
+
+    public class GetFingerDataPackage :FingerPackage 
+    {
+        public GetFingerDataPackage(byte[] buffer) : base(buffer) { }
+        protected override void handlePackage()
+        {
+            FINGER_DATA finger = getFingerData();
+            Logger.Debug("=======================上传" + finger.Segment + "=====================");
+            int maxSegment = finger.getMaxSegment();
+            int realSegment = finger.getRealSegment();
+            if (finger.tunnel < 1 || realSegment < 0 || realSegment > maxSegment) { return; }
+            AccessDevice accessDevice = currentDevice as AccessDevice;
+            if (accessDevice != null)
+            {
+                if (realSegment == 0)
+                {//第一段
+                    accessDevice.fingerData = new byte[(maxSegment + 1) * 128];
+                }
+                if (accessDevice.fingerData == null) { return; }
+                if (finger.Template == null || (long)realSegment * 128 + finger.Template.Length > accessDevice.fingerData.Length) { return; }
+                finger.Template.CopyTo(accessDevice.fingerData, realSegment * 128);
+                Logger.Debug((BitConverter.ToString(finger.Template).Replace('-', ' ')));
+                if (finger.isFinished())
+                {
+                    DataTable fingerRequestList = localDataBase.localRequestDataTable(string.Format(
+                        "select * from t_fingerRequest where ack=254 and ci={2} and ti={0} and di={1}", finger.tunnel, currentDevice.di,
+                        (byte)1)
+                        );
+                    if (fingerRequestList != null && fingerRequestList.Rows.Count > 0)
+                    {
+                        int owner = int.Parse(fingerRequestList.Rows[0]["wi"].ToString());
+                        int ri = int.Parse(fingerRequestList.Rows[0]["ri"].ToString());
+                        byte fi = byte.Parse(fingerRequestList.Rows[0]["fi"].ToString());
+                        Logger.Debug(string.Format("{0}：上传指纹请求， 人员：{1}，手指：{2},通道：{3},请求序列：{4}", currentDevice.deviceName, owner, fi, finger.tunnel, ri));
+                        ///请求成功，下发给电脑
+                        DataTable fingerData = localDataBase.localRequestDataTable(string.Format(
+                            "select * from fingerdata where wi={0} and fi={1}", owner, fi
+                            ));
+                        Dictionary<string, object> parameters = new Dictionary<string, object>();
+                        int dataType = accessDevice.getFingerDataType(finger.tunnel);
+                        parameters.Add("data", accessDevice.fingerData);
+                        if (fingerData != null && fingerData.Rows.Count > 0)
+                        {
+                            if (localDataBase.localRequestOk(string.Format(
+                                                            "update fingerdata set fd=@data ,datatype={2} where wi={0} and fi={1}"
+                                                            , owner, fi,dataType), parameters))
                             {
-                                case TunnelType.FingerTunnel:
-                                    generateEvent(GenerateEventType.UpdateFingerPassworkdOK, -1);
-                                    break;
-                                case TunnelType.ICTunnel:
-                                    generateEvent(GenerateEventType.UpdateICPasswordOK, -1);
-                                    break;
-                                case TunnelType.IDTunnel:
-                                    generateEvent(GenerateEventType.UpdateCardPassworkdOK, -1);
-                                    break;
+                                Logger.Debug("更新指纹成功");
+                            }
+                            else
+                            {
+                                Logger.Debug("更新指纹失败");
                             }
                         }
                         else
                         {
-                            readbackPassword(passwordList, passwordType - 1);
-                            switch ((TunnelType)passwordType)
+                            if (localDataBase.localRequestOk(string.Format(
+                                "insert into fingerdata(wi,fi,fd,datatype) values({0},{1},@data,{2})", owner, fi,dataType), parameters))
                             {
-                                case TunnelType.FingerTunnel:
-                                    generateEvent(GenerateEventType.UpdateFingerPassworkdFaild, -1);
-                                    break;
-                                case TunnelType.ICTunnel:
-                                    generateEvent(GenerateEventType.UpdateICPasswordFaild, -1);
-                                    break;
-                                case TunnelType.IDTunnel:
-                                    generateEvent(GenerateEventType.UpdateCardPassworkdFaild, -1);
-                                    break;
+                                Logger.Debug("新增指纹成功");
+                            }
+                            else
+                            {
+
+                                Logger.Debug("新增指纹失败");
                             }
                         }
-                        handleRequest();
+                        handleRequestAction(new DownloadFingerRequestFactory(owner, fi));
                     }
-                    else {
-                        readbackPassword(passwordList, passwordType - 1);
+                    else
+                    {
+                        ///请求失败,下发
+                        Logger.Debug(string.Format(
+                            "{0}：上传指纹请求, 通道：{1}", currentDevice.deviceName, finger.tunnel));
+                    }
+                }
+            }
+        }
+    }
+    public class SendFingerDataPackage : FingerPackage
+    {
+        public SendFingerDataPackage(byte[] buffer) : base(buffer) {}
+        protected override void handlePackage()
+        {
+            FINGER_DATA finger = getFingerData();
+            Logger.Debug("=======================下发" + finger.Segment + "=====================");
+            int maxSegment = finger.getMaxSegment();
+            int realSegment = finger.getRealSegment();
+            if (finger.tunnel < 1 || realSegment < 0 || realSegment > maxSegment) { return; }
+            if (finger.newFinger() != accessDevice.newFinger)
+            {//新旧指纹包对不上返回
+                return;
+            }
+            if (accessDevice.fingerData != null && accessDevice.fingerData.Length == (maxSegment + 1) * 128)
+            {//有保存
+                finger.Template = new byte[128];
+                Array.Copy(accessDevice.fingerData, realSegment * 128, finger.Template, 0, 128);
+                sendBackLength = ImportDll.SendFingerData(buffer, ref finger);
+                Logger.Debug((BitConverter.ToString(finger.Template).Replace('-', ' ')));
+            }
+            else
+            {//没保存
+                DataTable fingerRequestList = localDataBase.localRequestDataTable(string.Format(
+                    "select * from t_fingerRequest where ack=254 and ci={2} and ti={0} and di={1}", finger.tunnel, currentDevice.di,
+                    (byte)5)
+                    );
+                if (fingerRequestList != null && fingerRequestList.Rows.Count > 0)
+                {
+                    int owner = int.Parse(fingerRequestList.Rows[0]["wi"].ToString());
+                    int ri = int.Parse(fingerRequestList.Rows[0]["ri"].ToString());
+                    byte fi = byte.Parse(fingerRequestList.Rows[0]["fi"].ToString());
+                    if (owner == finger.Owner)
+                    {
+                        DataTable fingerData = localDataBase.localRequestDataTable(string.Format(
+                            "select * from fingerdata where wi={0} and fi={1}", owner, fi
+                            ));
+                        if (fingerData != null && fingerData.Rows.Count > 0)
+                        {
+                            if (!string.IsNullOrEmpty(fingerData.Rows[0]["fd"].ToString()))
+                            {
+                                byte[] data = (byte[])fingerData.Rows[0]["fd"];
+                                if ((long)realSegment * 128 + 128 > data.Length) { return; }
+                                finger.Template = new byte[128];
+                                Array.Copy(data, realSegment * 128, finger.Template, 0, 128);
+                                Logger.Debug((BitConverter.ToString(finger.Template).Replace('-', ' ')));
+                                sendBackLength = ImportDll.SendFingerData(buffer, ref finger);
+                            }
+                        }
                     }
                 }
             }
         }
     }
 
-    public class TunnelSettingPackage : TunnelPackage
+    public class CardPasswordPackage:PasswordPackage
     {
-        public TunnelSettingPackage(byte[] buffer) : base(buffer) { }
+        public CardPasswordPackage(byte[] buffer) : base(buffer) { }
         protected override void handlePackage()
         {
-            byte[] tunnel = new byte[5];
-            int tunnelType = ImportDll.GetDeviceTunnel(buffer, tunnel);
-            if (tunnelType != 0)
+            List<string> passwordList = getPsw();
+            if (passwordList.Count == 10)
             {
-                Logger.Debug(string.Format("设置{0}包", ((TunnelType)tunnelType).GetName()));
-                UpdateAccessTunnelRequest request = currentDevice.getCurrentRequest(false) as UpdateAccessTunnelRequest;
-                if (request != null)
+                UpdateCardPasswordRequest request = currentDevice.getCurrentRequest(false) as UpdateCardPasswordRequest;
+                if ((request != null))
                 {
-                    if (request.doUpdateCardTunnel(tunnel, (TunnelType)tunnelType))
+                    if (request.doUpdateCardPassword(passwordList))
                     {
-                        switch ((TunnelType)tunnelType)
-                        {
-                            case TunnelType.FingerTunnel:
-                                generateEvent(GenerateEventType.UpdateFingerTunnelOK, -1);
-                                break;
-                            case TunnelType.ICTunnel:
-                                generateEvent(GenerateEventType.UpdateICTunnelOK, -1);
-                                break;
-                            case TunnelType.IDTunnel:
-                                generateEvent(GenerateEventType.UpdateCardTunnelOK, -1);
-                                break;
-                            case TunnelType.JLM:
-                                generateEvent(GenerateEventType.UpdateJLMTunnelOK, -1);
-                                break;
-                        }
+                        generateEvent(GenerateEventType.UpdateCardPassworkdOK, -1);
                     }
                     else
                     {
-                        switch ((TunnelType)tunnelType)
-                        {
-                            case TunnelType.FingerTunnel:
-                                generateEvent(GenerateEventType.UpdateFingerTunnelFaild, -1);
-                                break;
-                            case TunnelType.ICTunnel:
-                                generateEvent(GenerateEventType.UpdateICTunnelFaild, -1);
-                                break;
-                            case TunnelType.IDTunnel:
-                                generateEvent(GenerateEventType.UpdateCardTunnelFaild, -1);
-                                break;
-                            case TunnelType.JLM:
-                                generateEvent(GenerateEventType.UpdateJLMTunnelFaild, -1);
-                                break;
-                        }
+                        readbackPassword(passwordList, 0);
+                        generateEvent(GenerateEventType.UpdateCardPassworkdFaild, -1);
                     }
-
                     handleRequest();
                 }
-                else {
-                    // Read back into the columns of the reported lane type (r, f, ic or jlm).
-                    TunnelType type = (TunnelType)tunnelType;
-                    FourGAccessDevice fourG = currentDevice as FourGAccessDevice;
-                    if (type == TunnelType.IDTunnel || type == TunnelType.FingerTunnel)
-                    {
-                        accessDevice.updateDoors(tunnel, type == TunnelType.FingerTunnel);
-                        tunnel = type == TunnelType.IDTunnel
-                            ? new byte[] { accessDevice.r1, accessDevice.r2, accessDevice.r3, accessDevice.r4, accessDevice.r5 }
-                            : new byte[] { accessDevice.f1, accessDevice.f2, accessDevice.f3, accessDevice.f4, accessDevice.f5 };
-                    }
-                    fourG.updateReader(tunnel, accessDevice.dc, type);
-                    localDataBase.localRequestOk(string.Format(
-                        "update access_dev set {0}1={1},{0}2={2},{0}3={3},{0}4={4}{5},dc={6} where di={7}",
-                        fourG.getTunnelDBLetter(type), tunnel[0], tunnel[1], tunnel[2], tunnel[3],
-                        type == TunnelType.JLM ? "" : string.Format(",{0}5={1}", fourG.getTunnelDBLetter(type), tunnel[4]),
-                        accessDevice.dc, currentDevice.di)
-                        );
-                }
-            }
-        }
-    }
-
-    /// <summary>
-    /// 下发卡数包
-    /// </summary>
-    public class NCardsPackage : AccessPackage
-    {
-        public NCardsPackage(byte[] buffer) : base(buffer) { }
-        protected override void handlePackage()
-        {
-            NCARD card = new NCARD();
-            if (getNCard(ref card) > 0)
-            {
-                SendNCardsRequest request = currentDevice.getCurrentRequest(false) as SendNCardsRequest;
-                if (request != null)
+                else
                 {
-                    if (request.doUpdate(card))
-                    {
-                        generateEvent(GenerateEventType.NCardSendSuccess, -1);
-                    }
-                    else
-                    {
-                        generateEvent(GenerateEventType.NCardSendFaild, -1);
-                    }
-                }
-                handleRequest();
-            }
-        }
-        private void readingBackAccessPri(List<CARD_INFO_V4> cardList)
-        {
-            foreach (CARD_INFO_V4 card in cardList)
-            {
-                if (card.Deleted == 0)
-                {
-                    card.setDelete();
-                    localDataBase.localRequestOk(
-                       card.TempinfoToInsertIntoDatabase(currentDevice.di), null);
+                    readbackPassword(passwordList, 0);
                 }
             }
         }
-        protected int getNCard(ref NCARD card)
-        {
-            return ImportDll.GetNCards(buffer, ref card);
-        }
     }
 
-    public class JLMTimeGroupPackage : AccessPackage
-    {
-        public JLMTimeGroupPackage(byte[] buffer) : base(buffer) { }
-        protected override void handlePackage()
-        {
-            List<JLMTIMEGROUP> times = new List<JLMTIMEGROUP>();
-            if (getWorkTimes(times) > 0)
-            {
-                SendJLMTimeGroupRequest request = currentDevice.getCurrentRequest(false) as SendJLMTimeGroupRequest;
-                if (request != null)
-                {
-                    if (request.doUpdate(times))
-                    {
-                        generateEvent(GenerateEventType.JLMTimeGroupSendSuccess, -1);
-                    }
-                    else
-                    {
-                        generateEvent(GenerateEventType.JLMTimeGroupSendFaild, -1);
-                    }
-                }
-                handleRequest();
-            }
-        }
-        private void readingBackAccessPri(List<CARD_INFO_V4> cardList)
-        {
-            foreach (CARD_INFO_V4 card in cardList)
-            {
-                if (card.Deleted == 0)
-                {
-                    card.setDelete();
-                    localDataBase.localRequestOk(
-                       card.TempinfoToInsertIntoDatabase(currentDevice.di), null);
-                }
-            }
-        }
-        protected int getWorkTimes(List<JLMTIMEGROUP> times)
-        {
-            int timeSize = Marshal.SizeOf(typeof(JLMTIMEGROUP));
-            int count = 0;
-            IntPtr ptrTimes = Marshal.AllocHGlobal(timeSize * 4);
-            times.Clear();
-            count = ImportDll.GetJLMWorkTime(buffer, this.packageOldLength, ptrTimes);
-            for (int index = 0; index < count; index++)
-            {
-                JLMTIMEGROUP time = (JLMTIMEGROUP)Marshal.PtrToStructure(new IntPtr(ptrTimes.ToInt64() + index * timeSize), typeof(JLMTIMEGROUP));
-                times.Add(time);
-            }
-            Marshal.FreeHGlobal(ptrTimes);
-            return count;
-        }
-    }
 
-    /// <summary>
-    /// LED显示设置包
-    /// </summary>
-    public class SettingLedPackage : BrunVoicePackage
-    {
-        public SettingLedPackage(byte[] buffer) : base(buffer) { }
-        protected override GenerateEventType SuccessEvent
-        {
-            get { return GenerateEventType.LedSettingOK; }
-        }
-
-        protected override GenerateEventType FaildEvent
-        {
-            get { return GenerateEventType.LedSettingFaild; }
-        }
-    }
-    public class UpgradeFirewarePackage : BrunVoicePackage
-    {
-        public UpgradeFirewarePackage(byte[] buffer) : base(buffer) { }
-
-        protected override GenerateEventType SuccessEvent
-        {
-            get { return GenerateEventType.UpgradeFirmwareOK; }
-        }
-
-        protected override GenerateEventType FaildEvent
-        {
-            get { return GenerateEventType.UpgradeFirmwareFaild; }
-        }
-    }
-    public class CashOutputPackage : AccessPackage
-    {
-        public CashOutputPackage(byte[] buffer) : base(buffer) { }
-        protected override void handlePackage()
-        {
-            byte group = 0;
-            ImportDll.GetOutPutOpenDoor(buffer, ref group);
-            currentDevice.getCurrentRequest(false);
-        }
-    }
 
 }
