@@ -1,5 +1,5 @@
 /* Stand-in for AtmCabinManager.dll, the HY cabin SDK (cannot be had here), written from its caller
-   002_MidaNo/src/HY/HYManagement.cs (declarations in HYSDK.cs, layouts in Castle.cs). It answers as
+   MidaNo/HY/HYManagement.cs (declarations in HYSDK.cs, layouts in Castle.cs). It answers as
    present cabins: every call returns 0; HYCM_Start keeps the callback and, from a thread of its own,
    reports each cabin given to HYCM_AddCabin online (ONLINE_STATUS, int 1) and then its status
    (DEV_STATUS, AC_DEV_STATUS); HYCM_GetParam answers with that same status.

@@ -1,5 +1,5 @@
 /* Stand-in for Castle.dll, the XinChen cabin SDK (cannot be had here), written from its callers
-   (002_MidaNo/src/Request/XinChenRequest.cs through MidaNo.XinChen.ImportXinChenDll). It answers
+   (MidaNo/Request/XinChenRequest.cs through MidaNo.XinChen.ImportXinChenDll). It answers
    as a present device: 0 = success, OpenDevice gives a handle >= 0, and each terminal holds three
    records until DeleteAllLS clears them. Build: cc -shared -fPIC -o libCastle.so castle.c */
 #include <stdio.h>

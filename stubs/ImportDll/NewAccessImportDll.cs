@@ -1,6 +1,6 @@
 // Stand-in for the device codec's encrypt function as the TCP access controllers' frame header uses
 // it (the real DLL is not available): XTEA, 32 rounds, on one 8-byte block with a 16-byte key,
-// words little-endian, in place. 006 calls it from a namespace that cannot see MidaNo.ImportDll.
+// words little-endian, in place. ZenteRia.NewAccess calls it from a namespace that cannot see MidaNo.ImportDll.
 using System;
 
 namespace ZenteRia.NewAccess.Struct

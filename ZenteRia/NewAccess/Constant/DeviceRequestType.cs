@@ -2,7 +2,7 @@ namespace ZenteRia.NewAccess.Constant
 {
     /// <summary>
     /// T_TUNNEL_REQUEST.REQUEST_TYPE. 1..5 are set by the TUNNEL_PRI/COMBO/TIME/HOLIDAY/SCHEDULE
-    /// triggers; the 002 factories name the same kinds Privilege, Combination, Real,
+    /// triggers; the MidaNo factories name the same kinds Privilege, Combination, Real,
     /// NonRealTime and ScheduleAndText.
     /// </summary>
     public enum DeviceRequestType : byte
