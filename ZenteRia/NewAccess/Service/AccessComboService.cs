@@ -48,7 +48,7 @@ namespace ZenteRia.NewAccess.Service
             // Both maps are keyed by device index, so index references from the device can be
             // turned into database ids.
             var holidays = AccessHolidayService.Instance.holidayDic(tunnelId);
-            var schedules = AccessScheduleService.Instance.holidayDic(tunnelId);
+            var schedules = AccessScheduleService.Instance.scheduleDic(tunnelId);
 
             foreach (var c in list)
             {

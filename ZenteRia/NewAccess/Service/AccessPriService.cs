@@ -44,7 +44,7 @@ namespace ZenteRia.NewAccess.Service
                 // Holiday and schedule lookups are keyed by the device-side index byte, which is
                 // translated to a database id per item below.
                 Dictionary<byte, HolidayInfo> holidayDic = AccessHolidayService.Instance.holidayDic(tunnelId);
-                Dictionary<byte, ScheduleInfo> scheduleDic = AccessScheduleService.Instance.holidayDic(tunnelId);
+                Dictionary<byte, ScheduleInfo> scheduleDic = AccessScheduleService.Instance.scheduleDic(tunnelId);
                 foreach (var item in list)
                 {
                     Employee employee = AccessEmployeeService.Instance.getEmployeeByCardIdOrFingerId(item, cardDic, fingerDic,deviceId, devName);

@@ -86,14 +86,13 @@ namespace ZenteRia.NewAccess.Service
         }
 
         /// <summary>
-        /// Despite the name, this maps schedule sid to schedule for the tunnel; Add throws if two
-        /// rows share the same sid.
+        /// Maps schedule sid to schedule for the tunnel; Add throws if two rows share the same sid.
         /// </summary>
-        public Dictionary<byte, ScheduleInfo> holidayDic(int tunnelId)
+        public Dictionary<byte, ScheduleInfo> scheduleDic(int tunnelId)
         {
             Dictionary<byte, ScheduleInfo> result = new Dictionary<byte, ScheduleInfo>();
-            var holidayList =  list(tunnelId);
-            foreach (var item in holidayList)
+            var scheduleList =  list(tunnelId);
+            foreach (var item in scheduleList)
 	            {
 		        result.Add(item.sid,item);
 	            }
