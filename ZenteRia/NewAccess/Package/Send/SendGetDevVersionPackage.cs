@@ -17,7 +17,7 @@ namespace ZenteRia.NewAccess.Package.Send
         {
         }
         public SendGetDevVersionPackage(InputNonSqlMessage message, long emt)
-            : base(int.Parse(((Dictionary<string, object>)message.Parms)["tunnelID"].ToString()), emt)
+            : base(int.Parse(message.Parms["tunnelID"].ToString()), emt)
         {
             this.message = message;
         }

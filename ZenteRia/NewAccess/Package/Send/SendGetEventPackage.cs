@@ -19,7 +19,7 @@ namespace ZenteRia.NewAccess.Package.Send
 
         public SendGetEventPackage(InputNonSqlMessage message, long emt)
             : base(
-                int.Parse(((Dictionary<string, object>)message.Parms)["tunnelID"].ToString())
+                int.Parse(message.Parms["tunnelID"].ToString())
                 , emt)
         {
             this.message = message;

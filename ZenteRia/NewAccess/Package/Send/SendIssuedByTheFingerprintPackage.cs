@@ -25,9 +25,9 @@ namespace ZenteRia.NewAccess.Package.Send
 
         public SendIssuedByTheFingerprintPackage(InputNonSqlMessage message, long emt)
             : base(
-                int.Parse(((Dictionary<string, object>)message.Parms)["TunneId"].ToString()), emt)
+                int.Parse(message.Parms["TunneId"].ToString()), emt)
         {
-            this.wi = int.Parse(((Dictionary<string, object>)message.Parms)["Wi"].ToString());
+            this.wi = int.Parse(message.Parms["Wi"].ToString());
         }
         public override List<byte[]> getSendDatas()
         {

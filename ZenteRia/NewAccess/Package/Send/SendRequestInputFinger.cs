@@ -14,9 +14,9 @@ namespace ZenteRia.NewAccess.Package.Send
     public class SendRequestInputFinger : SendTunnelPackage
     {
         public SendRequestInputFinger(InputNonSqlMessage message, long emt)
-            : base(int.Parse(((Dictionary<string, object>)message.Parms)["tunnelID"].ToString()), emt)
+            : base(int.Parse(message.Parms["tunnelID"].ToString()), emt)
         {
-            this.wi = int.Parse(((Dictionary<string, object>)message.Parms)["Wi"].ToString());
+            this.wi = int.Parse(message.Parms["Wi"].ToString());
             this.message = message;
         }
 
@@ -50,13 +50,13 @@ namespace ZenteRia.NewAccess.Package.Send
             {
                 // The card and CRC come from the message parameters, not from the stored person; a
                 // missing key or a non-numeric value throws.
-                uint ICCard = uint.Parse(((Dictionary<string, object>)message.Parms)["ICCard"].ToString());
+                uint ICCard = uint.Parse(message.Parms["ICCard"].ToString());
                 if (ICCard > 0)
                 {
                     byte[] card = System.BitConverter.GetBytes(ICCard).Reverse().ToArray();
                     Array.Copy(card, 0, temp, 0, card.Length);
                 }
-                uint CRC = uint.Parse(((Dictionary<string, object>)message.Parms)["fingerCRC"].ToString());
+                uint CRC = uint.Parse(message.Parms["fingerCRC"].ToString());
                 if (CRC > 0)
                 {
                     byte[] cardno = System.BitConverter.GetBytes(CRC).Reverse().ToArray();

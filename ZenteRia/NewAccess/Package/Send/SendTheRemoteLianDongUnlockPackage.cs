@@ -15,30 +15,30 @@ namespace ZenteRia.NewAccess.Package.Send
         /// tunnelIndex falls back to 0 when it is absent; that value goes into the one-byte body.
         /// </summary>
         public SendTheRemoteLianDongUnlockPackage(InputNonSqlMessage message)
-            : base(int.Parse((((Dictionary<string, object>)message.Parms))["tunnelID"].ToString()),
-                        ((Dictionary<string, object>)message.Parms).ContainsKey("tunnelIndex") ?
-                            int.Parse((((Dictionary<string, object>)message.Parms))["tunnelIndex"].ToString()) : 0
+            : base(int.Parse((message.Parms)["tunnelID"].ToString()),
+                        message.Parms.ContainsKey("tunnelIndex") ?
+                            int.Parse((message.Parms)["tunnelIndex"].ToString()) : 0
                         , message.getEmt())
         {
-            if (((Dictionary<string, object>)message.Parms).ContainsKey("devMode") &&
-                    ((Dictionary<string, object>)message.Parms)["devMode"] != null)
+            if (message.Parms.ContainsKey("devMode") &&
+                    message.Parms["devMode"] != null)
             {
                 //通讯模式
-                this.communicationMode = int.Parse(((Dictionary<string, object>)message.Parms)["devMode"].ToString());
+                this.communicationMode = int.Parse(message.Parms["devMode"].ToString());
             }
 
-            if (((Dictionary<string, object>)message.Parms).ContainsKey("devSid") &&
-                    ((Dictionary<string, object>)message.Parms)["devSid"] != null)
+            if (message.Parms.ContainsKey("devSid") &&
+                    message.Parms["devSid"] != null)
             {
                 //usr
-                this.devSid = ((Dictionary<string, object>)message.Parms)["devSid"].ToString();
+                this.devSid = message.Parms["devSid"].ToString();
             }
 
-            if (((Dictionary<string, object>)message.Parms).ContainsKey("devDid") &&
-                    ((Dictionary<string, object>)message.Parms)["devDid"] != null)
+            if (message.Parms.ContainsKey("devDid") &&
+                    message.Parms["devDid"] != null)
             {
                 //uid
-                this.devDid = ((Dictionary<string, object>)message.Parms)["devDid"].ToString();
+                this.devDid = message.Parms["devDid"].ToString();
             }
         }
         public override List<byte[]> getSendDatas()

@@ -11,9 +11,9 @@ namespace ZenteRia.NewAccess.Package.Send
     public class SendTheRemoteUnlockPackage : SendTunnelPackage
     {
         public SendTheRemoteUnlockPackage(InputNonSqlMessage message,long emt)
-            : base(int.Parse((((Dictionary<string, object>)message.Parms))["tunnelID"].ToString()),
-                        ((Dictionary<string, object>)message.Parms).ContainsKey("tunnelIndex") ?
-                            int.Parse((((Dictionary<string, object>)message.Parms))["tunnelIndex"].ToString()) : 0
+            : base(int.Parse((message.Parms)["tunnelID"].ToString()),
+                        message.Parms.ContainsKey("tunnelIndex") ?
+                            int.Parse((message.Parms)["tunnelIndex"].ToString()) : 0
                         , emt)
         {
         }

@@ -19,11 +19,11 @@ namespace ZenteRia.NewAccess.Package.Send
 
         public SendUploadFingerPackage(InputNonSqlMessage message, long emt)
             : base(
-                int.Parse(((Dictionary<string, object>)message.Parms)["tunnelID"].ToString()), emt)
+                int.Parse(message.Parms["tunnelID"].ToString()), emt)
         {
             // Wi is optional here and stays 0 when it is absent.
             if(((Dictionary<string,object>)message.Parms).ContainsKey("Wi"))
-                this.wi = int.Parse(((Dictionary<string, object>)message.Parms)["Wi"].ToString());
+                this.wi = int.Parse(message.Parms["Wi"].ToString());
             this.message = message;
         }
 

@@ -24,15 +24,15 @@ namespace ZenteRia.NewAccess.Package.Send
             this.tunnelIndex = tunnelIndex;
         }
         public SendVeriyPriPackage(InputNonSqlMessage message, long emt)
-            : base(int.Parse(((Dictionary<string, object>)message.Parms)["tunnelID"].ToString()), emt)
+            : base(int.Parse(message.Parms["tunnelID"].ToString()), emt)
         {
             this.message = message;
-            if (((Dictionary<string, object>)message.Parms).ContainsKey("tunnelID"))
-                int.TryParse(((Dictionary<string, object>)message.Parms)["tunnelID"].ToString(), out tunnelId);
-            if (((Dictionary<string, object>)message.Parms).ContainsKey("devSid"))
-                this.devSid = ((Dictionary<string, object>)message.Parms)["devSid"].ToString();
-            if (((Dictionary<string, object>)message.Parms).ContainsKey("tunnelIndex"))
-                int.TryParse(((Dictionary<string, object>)message.Parms)["tunnelIndex"].ToString(), out tunnelIndex);
+            if (message.Parms.ContainsKey("tunnelID"))
+                int.TryParse(message.Parms["tunnelID"].ToString(), out tunnelId);
+            if (message.Parms.ContainsKey("devSid"))
+                this.devSid = message.Parms["devSid"].ToString();
+            if (message.Parms.ContainsKey("tunnelIndex"))
+                int.TryParse(message.Parms["tunnelIndex"].ToString(), out tunnelIndex);
         }
 
         public InputNonSqlMessage message

@@ -94,11 +94,11 @@ namespace MidaNo.RequestFactory.ClientRequestFactory.NewAccess.ClientNonSqlPacka
             string sql = @"insert into TUNNEL_CMD(TUNNEL_ID,etm,CMD_TYPE,ack,UNM,DI,CMD_ENUM,TUNNEL_INDEX) 
 values({0},{1},{2},{3},'{4}',{5},{6},{7})";
             var tunnelID = "";
-            if (((Dictionary<string, object>)message.Parms).ContainsKey("umn"))
+            if (message.Parms.ContainsKey("umn"))
             {
                 // Despite its name, this holds the client's umn parameter and fills the quoted UNM
                 // column.
-                tunnelID = ((Dictionary<string, object>)message.Parms)["umn"].ToString();
+                tunnelID = message.Parms["umn"].ToString();
             }
 
             var index = "";

@@ -81,9 +81,9 @@ namespace MidaNo.RequestFactory.ClientRequestFactory.NewAccess.ClientNonSqlPacka
             string sql = @"insert into TUNNEL_CMD(TUNNEL_ID,etm,CMD_TYPE,ack,UNM,DI,CMD_ENUM,TUNNEL_INDEX) 
 values({0},{1},{2},{3},'{4}',{5},{6},{7})";
             var umnValue = "";
-            if (((Dictionary<string, object>)message.Parms).ContainsKey("umn"))
+            if (message.Parms.ContainsKey("umn"))
             {
-                umnValue = ((Dictionary<string, object>)message.Parms)["umn"].ToString();
+                umnValue = message.Parms["umn"].ToString();
             }
 
             var index = "";
