@@ -93,46 +93,44 @@ namespace MidaNo.RequestFactory.ClientRequestFactory.NewAccess.ClientNonSqlPacka
         {
             string sql = @"insert into TUNNEL_CMD(TUNNEL_ID,etm,CMD_TYPE,ack,UNM,DI,CMD_ENUM,TUNNEL_INDEX) 
 values({0},{1},{2},{3},'{4}',{5},{6},{7})";
-            var tunnelID = "";
+            var umn = "";
             if (message.Parms.ContainsKey("umn"))
             {
-                // Despite its name, this holds the client's umn parameter and fills the quoted UNM
-                // column.
-                tunnelID = message.Parms["umn"].ToString();
+                umn = message.Parms["umn"].ToString();
             }
 
-            var index = "";
+            var di = "";
             if (item.di >= 0)
             {
-                index = item.di.ToString();
+                di = item.di.ToString();
             }
 
-            var type = "0";
+            var cmdEnum = "0";
 
             //工作模式
-            var jobType = "";
-            // A tunnel index of 0 or less leaves jobType empty, which blocks the insert below.
+            var tunnelIndex = "";
+            // A tunnel index of 0 or less leaves tunnelIndex empty, which blocks the insert below.
             if(item.tunnelIndex >0)
             {
-                jobType = item.tunnelIndex.ToString();
+                tunnelIndex = item.tunnelIndex.ToString();
             }
-            var umn = "";
+            var tunnelId = "";
             if(item.tunnelId>=0)
             {
-                umn = item.tunnelId.ToString();
+                tunnelId = item.tunnelId.ToString();
             }
 
 
-            if (string.IsNullOrWhiteSpace(tunnelID) || string.IsNullOrWhiteSpace(index) || string.IsNullOrWhiteSpace(type) || string.IsNullOrWhiteSpace(jobType))
+            if (string.IsNullOrWhiteSpace(umn) || string.IsNullOrWhiteSpace(di) || string.IsNullOrWhiteSpace(cmdEnum) || string.IsNullOrWhiteSpace(tunnelIndex))
             {
-                Logger.Debug($"手动下发人员权限指令无法写入数据库 参数：umn:{tunnelID} DI:{index} CMD_ENUM:{type} tunnelIndex:{jobType} tunnelID:{umn}");
+                Logger.Debug($"手动下发人员权限指令无法写入数据库 参数：umn:{umn} DI:{di} CMD_ENUM:{cmdEnum} tunnelIndex:{tunnelIndex} tunnelID:{tunnelId}");
                 return;
             }
 
             // Only UNM is quoted and has single quotes doubled; the other values are numbers
             // formatted straight into the SQL.
-            DataBaseRequestHandleCenter.Instance.localRequestOk(string.Format(sql, umn, priPackage.etm,
-            ((int)priPackage.packType), 254, tunnelID.Replace("'", "''"), index, type, jobType), null);
+            DataBaseRequestHandleCenter.Instance.localRequestOk(string.Format(sql, tunnelId, priPackage.etm,
+            ((int)priPackage.packType), 254, umn.Replace("'", "''"), di, cmdEnum, tunnelIndex), null);
         }
     }
 }

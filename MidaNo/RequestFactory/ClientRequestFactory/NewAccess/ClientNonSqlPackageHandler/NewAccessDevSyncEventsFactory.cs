@@ -80,43 +80,43 @@ namespace MidaNo.RequestFactory.ClientRequestFactory.NewAccess.ClientNonSqlPacka
         {
             string sql = @"insert into TUNNEL_CMD(TUNNEL_ID,etm,CMD_TYPE,ack,UNM,DI,CMD_ENUM,TUNNEL_INDEX) 
 values({0},{1},{2},{3},'{4}',{5},{6},{7})";
-            var umnValue = "";
+            var umn = "";
             if (message.Parms.ContainsKey("umn"))
             {
-                umnValue = message.Parms["umn"].ToString();
+                umn = message.Parms["umn"].ToString();
             }
 
-            var index = "";
+            var di = "";
             if (item.di >= 0)
             {
-                index = item.di.ToString();
+                di = item.di.ToString();
             }
 
             var cmdEnum = "0";
 
             //工作模式
-            var jobType = "";
-            // A tunnel index of 0 or less leaves jobType empty and stops the insert.
+            var tunnelIndex = "";
+            // A tunnel index of 0 or less leaves tunnelIndex empty and stops the insert.
             if (item.tunnelIndex > 0)
             {
-                jobType = item.tunnelIndex.ToString();
+                tunnelIndex = item.tunnelIndex.ToString();
             }
-            var tunnelIdText = "";
+            var tunnelId = "";
             if (item.tunnelId >= 0)
             {
-                tunnelIdText = item.tunnelId.ToString();
+                tunnelId = item.tunnelId.ToString();
             }
 
-            if (string.IsNullOrWhiteSpace(umnValue) || string.IsNullOrWhiteSpace(index) || string.IsNullOrWhiteSpace(cmdEnum) || string.IsNullOrWhiteSpace(jobType))
+            if (string.IsNullOrWhiteSpace(umn) || string.IsNullOrWhiteSpace(di) || string.IsNullOrWhiteSpace(cmdEnum) || string.IsNullOrWhiteSpace(tunnelIndex))
             {
-                Logger.Debug($"手动下发人员权限指令无法写入数据库 参数：umn:{umnValue} DI:{index} CMD_ENUM:{cmdEnum} tunnelIndex:{jobType} tunnelID:{tunnelIdText}");
+                Logger.Debug($"手动下发人员权限指令无法写入数据库 参数：umn:{umn} DI:{di} CMD_ENUM:{cmdEnum} tunnelIndex:{tunnelIndex} tunnelID:{tunnelId}");
                 return;
             }
 
-            // Only UNM is quoted and escaped; tunnelIdText goes into TUNNEL_ID. A negative tunnel
+            // Only UNM is quoted and escaped; tunnelId goes into TUNNEL_ID. A negative tunnel
             // ID would leave it empty and break the SQL, since it is not checked above.
-            DataBaseRequestHandleCenter.Instance.localRequestOk(string.Format(sql, tunnelIdText, priPackage.etm,
-            ((int)priPackage.packType), 254, umnValue.Replace("'", "''"), index, cmdEnum, jobType), null);
+            DataBaseRequestHandleCenter.Instance.localRequestOk(string.Format(sql, tunnelId, priPackage.etm,
+            ((int)priPackage.packType), 254, umn.Replace("'", "''"), di, cmdEnum, tunnelIndex), null);
         }
     }
 }
