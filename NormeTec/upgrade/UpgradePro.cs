@@ -196,8 +196,7 @@ namespace NormeTec.upgrade
                     }
                 }
                 //修改类型
-                dataTable = DoNormeTec.SendWithReceipt(@"SELECT 1 FROM RDB$RELATION_FIELDS r where RDB$RELATION_NAME = 'T_TUNNEL_REQUEST' and RDB$FIELD_NAME = 'TUNNEL_ID' and RDB$FIELD_SOURCE='BYTE32';", null);
-                if (dataTable != null && dataTable.Rows.Count > 0)
+                if (requestNarrow)
                 {
                     lists.Add("ALTER TABLE T_TUNNEL_REQUEST ALTER TUNNEL_ID TYPE INT32;");
                     lists.Add("ALTER TABLE T_TUNNEL_REQUEST add constraint UNQ_T_TUNNEL_REQUEST_1 unique (TUNNEL_ID, REQUEST_TYPE);");
