@@ -58,12 +58,12 @@ namespace NormeTec
             DataTable dt = DoNormeTec.SendWithReceipt("select * from serverInfo", null);
             if (dt != null && dt.Rows.Count > 0)
             {
-                // A different assembly version causes createNormeTec to run against the existing
-                // database. A serverInfo table with no rows makes startup fail.
+                // A different assembly version is stamped on the existing database, which
+                // checkMainVersion then upgrades. A serverInfo table with no rows makes startup fail.
                 if (thisVersion == dt.Rows[0]["dbversion"].ToString())
                     return true;
                 else
-                    return createNormeTec();
+                    return DoNormeTec.ExecuteNonQuery("update SERVERINFO set DBVERSION=@dbversion ", new Dictionary<string, object> { { "dbversion", thisVersion } });
             }
             return false;
         }
@@ -113,9 +113,8 @@ namespace NormeTec
             {
                 try
                 {
-                    // Stored versions are compared unpadded here, so "1.2.10" (1210) and "1.3.1"
-                    // (131) do not order the way they read. Keep stored versions at a fixed width
-                    // for the threshold test to hold.
+                    // A stored version that gives no number is refused; blocks are compared
+                    // with compareNumStr, so "1.3.1" is newer than "1.2.10".
                     int numVersion = versionToInt(currentVersion) ;
                     if (numVersion>0)
                     {
@@ -130,7 +129,7 @@ namespace NormeTec
                                 // Only update blocks whose version is strictly newer than the
                                 // stored one are applied, in document order. Blocks at or below
                                 // the stored version are skipped.
-                                if (!string.IsNullOrWhiteSpace(version) && versionToInt(version) > numVersion)
+                                if (!string.IsNullOrWhiteSpace(version) && compareNumStr(version, currentVersion))
                                 {
                                     foreach (XmlNode xmlNode in xml.SelectNodes("sql"))
                                     {
@@ -660,9 +659,8 @@ namespace NormeTec
         public bool ReStoreDatabase(string backupfileNAME)
         {
             bool retValue = true;
-            // The shadow is dropped before the restore. The restore goes into the temp database
-            // and is then copied over the live file. The copy happens even when the restore threw,
-            // as long as the temp file exists.
+            // The shadow is dropped before the restore. The restore goes into the temp database,
+            // which is copied over the live file only when the restore succeeded.
             DoNormeTec.ExecuteNonQuery(string.Format("drop shadow 1 "), null);
 
             //执行还原
@@ -683,7 +681,7 @@ namespace NormeTec
                 retValue=false;
                 Logger.Exception("还原出错", ex);
             }
-            if (File.Exists(DoNormeTec.TempFileName))
+            if (retValue && File.Exists(DoNormeTec.TempFileName))
             {
                 // The live file is replaced only after its connection is closed.
                 DoNormeTec.Close();

@@ -20,7 +20,12 @@ namespace ZenteRia.Tests
             var admin = Db.localRequestDataTable("select psw from usr where unm='admin'");
             Assert.Equal(EncodeAndDecode.createMD5("admin"), admin.Rows[0][0].ToString());
 
+            // A database stamped by an older build keeps its data and takes this build's version.
+            Assert.True(Db.localRequestOk("update serverinfo set dbversion='0.0.0.1'"));
+            Assert.True(Db.localRequestOk("insert into bm(ai,ar,ag) values(401,0,1)"));
             Assert.True(DbManagement.Instance.loadNormeTec());
+            Assert.Equal(1, Db.localRequestDataTable("select ai from bm where ai=401").Rows.Count);
+            Assert.Equal(typeof(DbManagement).Assembly.GetName().Version.ToString(), Db.localRequestDataTable("select dbversion from serverinfo").Rows[0][0].ToString());
             Assert.True(File.Exists(Path.Combine(DbManagement.Instance.BackUpDir, DateTime.Now.ToString("yyyy-MM-dd") + ".abk")));
             Assert.True(File.Exists(Path.Combine(DbManagement.Instance.BackUpDir, "sysania.shd")));
         }
