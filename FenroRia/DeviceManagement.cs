@@ -361,7 +361,7 @@ namespace FenroRia
             // any other text, the result is empty and type keeps its value.
             if (SqlText.StartsWith("delete", StringComparison.OrdinalIgnoreCase))
             {
-                tmpRegStr = @"(?<=(delete[\s]+(from)))[\s]+[\S]+";
+                tmpRegStr = @"(?<=(delete[\s]+(from)[\s]+))[\S]+";
                 type = SqlType.delete;
             }
             else if (SqlText.StartsWith("insert", StringComparison.OrdinalIgnoreCase))
@@ -373,7 +373,7 @@ namespace FenroRia
             {
                 type = SqlType.update;
                 //update-空格或者table(空格)当前表名
-                tmpRegStr = @"(?<=(update))[\s]+[\S]+";
+                tmpRegStr = @"(?<=(update[\s]+))[\S]+";
             }
             return tmpRegStr;
         }
@@ -1400,12 +1400,15 @@ namespace FenroRia
                 y += 2000;
             }
 
-            // ParseExact throws FormatException on field values the format cannot hold. Examples
-            // are month 0 or 13 to 15, day 0, hour 24 to 31, and minute or second 60 to 63.
-            date = DateTime.ParseExact(y.ToString().PadLeft(4, '0') + "-" + mon.ToString().PadLeft(2, '0')
+            // Field values the format cannot hold (month 0 or 13 to 15, day 0, hour 24 to 31,
+            // minute or second 60 to 63) leave the time of receipt.
+            if (!DateTime.TryParseExact(y.ToString().PadLeft(4, '0') + "-" + mon.ToString().PadLeft(2, '0')
                     + "-" + d.ToString().PadLeft(2, '0') + " "
                     + h.ToString().PadLeft(2, '0') + ":" + m.ToString().PadLeft(2, '0') + ":" + s.ToString().PadLeft(2, '0'),
-                    "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
+                    "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+            {
+                date = DateTime.Now;
+            }
 
             return date;
         }
@@ -1515,9 +1518,20 @@ namespace FenroRia
                 // connections.
                 TcpClient client = xinChenListener.AcceptTcpClient();
                 // With this timeout, a Read in handleData that receives nothing for 10 seconds
-                // throws instead of blocking.
+                // throws instead of blocking; that, or a failed read, ends the connection.
                 client.ReceiveTimeout = 10000;//10秒无响应
-                ThreadPool.QueueUserWorkItem(handleData, client);
+                ThreadPool.QueueUserWorkItem(obj =>
+                {
+                    try
+                    {
+                        handleData(obj);
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Exception(ex);
+                        client.Close();
+                    }
+                }, client);
             }
         }
 

@@ -250,6 +250,34 @@ namespace ZenteRia.Tests
         }
 
         [Fact]
+        public void XinChenCabinPushesAnEventOverTcpEvenWithABadTime()
+        {
+            long did = 0x0007000000000000 + Interlocked.Increment(ref next);
+            int di = AddDevice(16, did);
+            server.Devices.getAllDeviceList();
+            Assert.True(server.Devices.loadXinChenDeviceServices());
+
+            // Cabin 7 (10007), month 0, event 5; B7 ... checksum of bytes 1-13 ... B7.
+            var frame = new byte[17];
+            frame[0] = frame[16] = 0xB7;
+            frame[2] = 10007 >> 8;
+            frame[3] = 10007 & 0xFF;
+            BitConverter.GetBytes((26 << 26) | (18 << 17) | (8 << 12)).Reverse().ToArray().CopyTo(frame, 9);
+            frame[13] = 5;
+            int sum = frame.Skip(1).Take(13).Sum(b => b);
+            frame[14] = (byte)(sum >> 8);
+            frame[15] = (byte)sum;
+            using (var cabin = new TcpClient("127.0.0.1", MidaNo.SysaniaServerInfo.XinChenDeviceClientPort))
+                cabin.GetStream().Write(frame, 0, frame.Length);
+
+            Assert.True(SpinWait.SpinUntil(() =>
+            {
+                db.doInsertDataBase();
+                return db.localRequestDataTable(string.Format("select * from {0} where di={1} and et={2}", ServerInfo.Instance.EventTableName, di, 0x2005)).Rows.Count == 1;
+            }, 10000));
+        }
+
+        [Fact]
         public void HYManagementStartsThroughTheSdkAndTheCabinComesOnline()
         {
             long did = 0x0000B40000000000 + Interlocked.Increment(ref next);
