@@ -219,7 +219,9 @@ namespace MidaNo
             if (bFinger)
             {
                 // updateDoor reads the current Doors, including slots already written in this
-                // call. This order decides whether an even or odd type is chosen.
+                // call. This order decides whether an even or odd type is chosen. The slots being
+                // replaced are cleared first, so their old types do not count.
+                f1 = f2 = f3 = f4 = f5 = 0;
                 updateDoor(ref DoorConfigurationFunc, doors[0]);
                 f1 = DoorConfigurationFunc;
                 updateDoor(ref DoorConfigurationFunc2, doors[1]);
@@ -233,6 +235,7 @@ namespace MidaNo
             }
             else
             {
+                r1 = r2 = r3 = r4 = r5 = 0;
                 updateDoor(ref DoorConfigurationFunc, doors[0]);
                 r1 = DoorConfigurationFunc;
                 updateDoor(ref DoorConfigurationFunc2, doors[1]);

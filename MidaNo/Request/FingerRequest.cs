@@ -127,8 +127,8 @@ namespace MidaNo.Request
             // The cast happens before the is-check below, so a controller that is not an
             // AccessDevice fails here.
             int dataType = (controller as MidaNo.AccessDevice).getFingerDataType(tunnel);
-            System.Data.DataTable fingertable = localDataBase.localRequestDataTable(string.Format("select * from fingerdata where wi={0} and fi={1}",wi,fi), null);
-            // The first row found for this person and finger is the only one used.
+            System.Data.DataTable fingertable = localDataBase.localRequestDataTable(string.Format("select * from fingerdata where wi={0} and fi={1} and datatype={2}",wi,fi,dataType), null);
+            // The first row found for this person, finger and the tunnel's data type is used.
             if(controller is MidaNo.AccessDevice&&fingertable!=null&&fingertable.Rows.Count>0&&!string.IsNullOrWhiteSpace(fingertable.Rows[0]["fd"].ToString()))
             {
                 if(int.Parse(fingertable.Rows[0]["dataType"].ToString())==dataType)

@@ -239,6 +239,30 @@ namespace ZenteRia.Tests
         }
 
         [Fact]
+        public void TunnelTypesReadBackTwiceStayTheSame()
+        {
+            // Device doors 2 and 2: the first becomes type 4, the second 5, on every read.
+            var device = new AccessDevice();
+            device.updateDoors(new byte[] { 2, 2, 0, 0, 0 });
+            device.updateDoors(new byte[] { 2, 2, 0, 0, 0 });
+            Assert.Equal(new byte[] { 4, 5 }, new[] { device.r1, device.r2 });
+        }
+
+        [Fact]
+        public void AFingerDownloadFindsTheTemplateOfTheTunnelsDataType()
+        {
+            var device = new AccessDevice { di = 9100 };
+            int wi = 9100;
+            var fd = new byte[512];
+            db.localRequestOk("insert into fingerdata(wi,fi,fd,datatype) values(@wi,1,@fd,1)", new System.Collections.Generic.Dictionary<string, object> { { "wi", wi }, { "fd", fd } });
+            db.localRequestOk("insert into fingerdata(wi,fi,fd,datatype) values(@wi,1,@fd,0)", new System.Collections.Generic.Dictionary<string, object> { { "wi", wi }, { "fd", fd } });
+            db.localRequestOk(string.Format("insert into t_fingerrequest(ri,di,ti,ci,wi,fi,ack) values({0},{0},1,{1},{2},1,255)", device.di, (int)FingerControlType.DownloadFinger, wi));
+
+            Assert.True(new FingerRequest(device, 1).SendRequest(new byte[2048]) > 0);
+            Assert.Equal("254", db.localRequestDataTable("select ack from t_fingerrequest where di=" + device.di).Rows[0][0].ToString());
+        }
+
+        [Fact]
         public void MultiCardGroupCompletesOnlyWithItsMembers()
         {
             var device = new AccessDevice();
