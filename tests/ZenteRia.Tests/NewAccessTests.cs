@@ -16,6 +16,7 @@ using ZenteRia.Model.Message;
 using ZenteRia.NewAccess;
 using ZenteRia.NewAccess.Constant;
 using ZenteRia.NewAccess.Model;
+using ZenteRia.NewAccess.Service;
 
 namespace ZenteRia.Tests
 {
@@ -308,6 +309,34 @@ namespace ZenteRia.Tests
             Assert.Equal(new byte[] { NewAccessServer.Door }, unlock.body);
             server.Controller.Send(PackageType.ACK_UnlockInstruction, NewAccessServer.Door, new byte[] { 1 });
             NewAccessServer.WaitFor((int)ZenteRia.NewAccess.Package.Send.AckType.ACK_SUCCESS, "select ACK from TUNNEL_CMD where ETM=@p0", etm);
+        }
+
+        [Fact]
+        public void ASyncedPasswordIsStoredEvenWhereTheDoorHasNoPasswordRow()
+        {
+            NewAccessServer.Db.localRequestOk("delete from TUNNEL_PASSWORD where TUNNEL_ID=@p0", new Dictionary<string, object> { { "p0", server.TunnelId } });
+            var body = System.Text.Encoding.ASCII.GetBytes("1234\0\0\0\05678\0\0\0\0");
+            server.Controller.Send(PackageType.SyncPublicPassword, NewAccessServer.Door, body);
+
+            server.Controller.Expect(PackageType.SyncPublicPassword + 0x80);
+            Assert.Equal("1234", NewAccessServer.Scalar("select PWD from TUNNEL_PASSWORD where TUNNEL_ID=@p0 and PASSWORD_TYPE=1", server.TunnelId));
+            Assert.Equal("5678", NewAccessServer.Scalar("select PWD from TUNNEL_PASSWORD where TUNNEL_ID=@p0 and PASSWORD_TYPE=2", server.TunnelId));
+        }
+
+        [Fact]
+        public void AComboEntryKeepsTheFingerOfTheCardHolder()
+        {
+            int wi = Convert.ToInt32(NewAccessServer.Scalar("select coalesce(max(WI),0)+1 from EMPLOYEE"));
+            NewAccessServer.Db.localRequestOk("insert into EMPLOYEE(WI,NM,CARDID,FINGERID) values(@wi,'C',@card,@finger)", new Dictionary<string, object> { { "wi", wi }, { "card", 0x00C0FFEE }, { "finger", 0x11 } });
+            var cards = new Dictionary<uint, Employee>();
+            var fingers = new Dictionary<uint, Employee>();
+            AccessEmployeeService.Instance.fillEmployeeDic(cards, fingers);
+
+            var employee = AccessEmployeeService.Instance.getEmployeeByCardIdOrFingerId(0x00C0FFEE, 0x22, cards, fingers);
+            Assert.Equal(wi, employee.wi);
+            Assert.Equal(0x11u, employee.fingerId);
+            Assert.False(fingers.ContainsKey(0x22));
+            Assert.Equal("17", Convert.ToString(NewAccessServer.Scalar("select FINGERID from EMPLOYEE where WI=@p0", wi)));
         }
 
         [Fact]

@@ -73,11 +73,11 @@ namespace ZenteRia.NewAccess.Service
         public Employee getEmployeeByCardIdOrFingerId(uint cardId, uint fingerId, Dictionary<uint, Employee> cardDic, Dictionary<uint, Employee> fingerDic)
         {
             // A card match wins over a finger match. A finger ID not yet known is attached to the
-            // card holder and saved to the database.
+            // card holder, if the holder has none yet, and saved to the database.
             if (cardId > 0 && cardDic.ContainsKey(cardId))
             {
                 var st = cardDic[cardId];
-                if (fingerId > 0 && !fingerDic.ContainsKey(fingerId))
+                if (fingerId > 0 && !fingerDic.ContainsKey(fingerId) && st.fingerId < 1)
                 {
                     st.fingerId = fingerId;
                     fingerDic.Add(fingerId, st);

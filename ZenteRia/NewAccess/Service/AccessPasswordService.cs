@@ -55,13 +55,12 @@ namespace ZenteRia.NewAccess.Service
 
         public void updatePublicPassword(int tunnelId,string pub)
         {
-            // Updates only a row that already exists; if no row is stored for type 1, nothing
-            // changes and no error is given.
-            DataBaseRequestHandleCenter.Instance.localRequestOk(string.Format("update TUNNEL_PASSWORD set pwd='{0}'  where tunnel_id={1} and PASSWORD_TYPE=1", NewAccessExceptionService.escapeSql(pub), tunnelId));
+            // Updates the type 1 row, or adds it when none is stored.
+            DataBaseRequestHandleCenter.Instance.localRequestOk("update or insert into TUNNEL_PASSWORD(TUNNEL_ID,PASSWORD_TYPE,PWD) values(@tunnelId,1,@pwd) matching(TUNNEL_ID,PASSWORD_TYPE)", new Dictionary<string, object> { { "tunnelId", tunnelId }, { "pwd", pub } });
         }
         public void updateForcePassword(int tunnelId, string password)
         {
-            DataBaseRequestHandleCenter.Instance.localRequestOk(string.Format("update TUNNEL_PASSWORD set pwd='{0}'  where tunnel_id={1} and PASSWORD_TYPE=2", NewAccessExceptionService.escapeSql(password), tunnelId));
+            DataBaseRequestHandleCenter.Instance.localRequestOk("update or insert into TUNNEL_PASSWORD(TUNNEL_ID,PASSWORD_TYPE,PWD) values(@tunnelId,2,@pwd) matching(TUNNEL_ID,PASSWORD_TYPE)", new Dictionary<string, object> { { "tunnelId", tunnelId }, { "pwd", password } });
         }
         
        
