@@ -97,10 +97,17 @@ namespace FenroRia
                         rwlocker.AcquireReaderLock(waitTimeOut);
                         foreach (ClientInfo client in ClientList)
                         {
-                            using (NetworkStreamPlus Stream = new NetworkStreamPlus(client.client.GetStream(), "sysaniaKey"))
+                            // A client whose socket fails is skipped; the others still get the message.
+                            try
                             {
-                                (msg as OutputRegionTreeMessage).fillRegionTreeData(client.Uid);
-                                Stream.Write(msg.Message);
+                                using (NetworkStreamPlus Stream = new NetworkStreamPlus(client.client.GetStream(), "sysaniaKey"))
+                                {
+                                    (msg as OutputRegionTreeMessage).fillRegionTreeData(client.Uid);
+                                    Stream.Write(msg.Message);
+                                }
+                            }
+                            catch
+                            {
                             }
                         }
                     }
@@ -119,9 +126,15 @@ namespace FenroRia
                         rwlocker.AcquireReaderLock(waitTimeOut);
                         foreach (ClientInfo client in ClientList)
                         {
-                            using (NetworkStreamPlus Stream = new NetworkStreamPlus(client.client.GetStream(), "sysaniaKey"))
+                            try
                             {
-                                Stream.Write(msg.Message);
+                                using (NetworkStreamPlus Stream = new NetworkStreamPlus(client.client.GetStream(), "sysaniaKey"))
+                                {
+                                    Stream.Write(msg.Message);
+                                }
+                            }
+                            catch
+                            {
                             }
                         }
                     }
@@ -986,7 +999,7 @@ namespace FenroRia
             type = SqlType.errorSQLType;
             if (SqlText.StartsWith("delete", StringComparison.OrdinalIgnoreCase))
             {
-                tableName = @"(?<=(delete[\s]+(from)))[\s]+[\S]+";
+                tableName = @"(?<=(delete[\s]+(from)[\s]+))[\S]+";
                 type = SqlType.delete;
             }
             else if (SqlText.StartsWith("insert", StringComparison.OrdinalIgnoreCase))
@@ -997,7 +1010,7 @@ namespace FenroRia
             else if (SqlText.StartsWith("update", StringComparison.OrdinalIgnoreCase))
             {
                 type = SqlType.update;
-                tableName = @"(?<=(update))[\s]+[\S]+";
+                tableName = @"(?<=(update[\s]+))[\S]+";
             }
             return tableName;
         }

@@ -348,9 +348,16 @@ namespace ZenteRia.DahuaAcess
                 {
                     if (tcpClient.Connected)
                     {
-                        using (DahuaNetWorkStream _netStream = new DahuaNetWorkStream(tcpClient.GetStream()))
+                        try
                         {
-                            _netStream.WriteMsg(rsp, 65001);
+                            using (DahuaNetWorkStream _netStream = new DahuaNetWorkStream(tcpClient.GetStream()))
+                            {
+                                _netStream.WriteMsg(rsp, 65001);
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            Logger.Exception(ex);
                         }
                     }
                 }

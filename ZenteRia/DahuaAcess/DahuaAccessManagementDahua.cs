@@ -533,9 +533,17 @@ namespace ZenteRia.DahuaAcess
             {
                 if (tcpClient.Connected)
                 {
-                    using (DahuaNetWorkStream networkStream = new DahuaNetWorkStream(tcpClient.GetStream()))
+                    // A platform that has gone away fails its write; the others still get the event.
+                    try
                     {
-                        networkStream.WriteMsg(rsp, Encoding.UTF8.CodePage);
+                        using (DahuaNetWorkStream networkStream = new DahuaNetWorkStream(tcpClient.GetStream()))
+                        {
+                            networkStream.WriteMsg(rsp, Encoding.UTF8.CodePage);
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Exception(ex);
                     }
                 }
             }
