@@ -64,7 +64,7 @@ namespace MidaNo.RequestFactory
             if (SqlText.StartsWith("delete", StringComparison.OrdinalIgnoreCase))
             {
                 // Lookbehind on "delete ... from", so a DELETE without FROM yields no table name.
-                regText = @"(?<=(delete[\s]+(from)))[\s]+[\S]+";
+                regText = @"(?<=(delete[\s]+(from)[\s]+))[\S]+";
                 type = SqlType.Delete;
             }
             else if (SqlText.StartsWith("insert", StringComparison.OrdinalIgnoreCase))
@@ -77,9 +77,7 @@ namespace MidaNo.RequestFactory
             else if (SqlText.StartsWith("update", StringComparison.OrdinalIgnoreCase))
             {
                 type = SqlType.Update;
-                // The match includes the leading whitespace after "update"; callers rely on
-                // RegexPlus and the whitespace check to cope with it.
-                regText = @"(?<=(update))[\s]+[\S]+";
+                regText = @"(?<=(update[\s]+))[\S]+";
             }
             return regText;
         }
