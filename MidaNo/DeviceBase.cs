@@ -415,8 +415,7 @@ namespace MidaNo
         }
 
         /// <summary>
-        /// Equality is by deviceID only, while GetHashCode uses reference identity. Equal devices
-        /// can therefore hash differently in dictionaries and sets.
+        /// Equality and the hash code are by deviceID only.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -430,7 +429,7 @@ namespace MidaNo
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return deviceID.GetHashCode();
         }
         /// <summary>
         /// 报警确认

@@ -163,10 +163,14 @@ namespace MidaNo
             //如果在线而且IP存在就直接调用处理生成数据
             if (Online && !string.IsNullOrWhiteSpace(type.controller.currentIP))
             {
-                int len = handleFourGRequest(buffer);
-                if (len > 0)
+                // Held from building to sending, so no other request fills the shared buffer between.
+                lock (_lock)
                 {
-                    sendSocket(buffer, len);
+                    int len = handleFourGRequest(buffer);
+                    if (len > 0)
+                    {
+                        sendSocket(buffer, len);
+                    }
                 }
             }
             return true;

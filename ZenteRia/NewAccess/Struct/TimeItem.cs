@@ -22,6 +22,7 @@ namespace ZenteRia.NewAccess.Struct
         /// <summary>
         /// 开门类型
         /// </summary>
+        [MarshalAs(UnmanagedType.ByValArray, SizeConst = 1)]
         public byte[] unlockType;
         /// <summary>
         /// 校验位
