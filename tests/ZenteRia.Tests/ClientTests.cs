@@ -221,6 +221,33 @@ namespace ZenteRia.Tests
         }
 
         [Fact]
+        public void APushStillReachesTheOthersWhenOneClientsSocketFails()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var gone = new TcpClient("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+            var dead = new ClientInfo { client = gone };
+            gone.Close();
+            listener.Stop();
+            using (var client = new TestClient(server.TcpPort))
+            {
+                client.Login(server.Clients);
+                server.Clients.ClientList.Insert(0, dead);
+                try
+                {
+                    var msg = new MidaNo.Message.OutPut.SysaniaServerPublicMessage("弹窗事件");
+                    msg.fillData("推送测试");
+                    server.Clients.postMessage(msg);
+                    client.ReadUntil("推送测试");
+                }
+                finally
+                {
+                    server.Clients.ClientList.Remove(dead);
+                }
+            }
+        }
+
+        [Fact]
         public void RegisteredDeviceGoesOnlineAndOfflineForTheClient()
         {
             using (var client = new TestClient(server.TcpPort))
