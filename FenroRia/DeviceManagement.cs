@@ -1520,18 +1520,18 @@ namespace FenroRia
                 // With this timeout, a Read in handleData that receives nothing for 10 seconds
                 // throws instead of blocking; that, or a failed read, ends the connection.
                 client.ReceiveTimeout = 10000;//10秒无响应
-                ThreadPool.QueueUserWorkItem(obj =>
+                ThreadPool.QueueUserWorkItem(state =>
                 {
                     try
                     {
-                        handleData(obj);
+                        handleData(client);
                     }
                     catch (Exception ex)
                     {
                         Logger.Exception(ex);
                         client.Close();
                     }
-                }, client);
+                });
             }
         }
 
